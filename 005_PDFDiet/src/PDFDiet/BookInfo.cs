@@ -1,3 +1,4 @@
+using PDFDiet.Filter;
 using System;
 using System.Collections.Generic;
 

@@ -19,6 +19,11 @@ namespace PDFDiet
 		ePub = 3,
 		Mobi = 4,
 		File = 5,
+		PDFDietBook = Zip,
+		PDFDietBook_EPub = ePub,
+		PDFDietBook_Mobi = Mobi,
+		HTML = File,
+		Folder = File,
 	}
 
 	/// <summary>
@@ -31,6 +36,7 @@ namespace PDFDiet
 		OnlyCompressY = 2,
 		CompressXY = 3,
 		CompressYX = 4,
+		NonCompress = None,
 	}
 
 	/// <summary>
@@ -41,6 +47,9 @@ namespace PDFDiet
 		None = 0,
 		Compress = 1,
 		RemoveWhiteSpace = 2,
+		NoCompress = None,
+		CompressStream = Compress,
+		SkipWhiteSpace = RemoveWhiteSpace,
 	}
 
 	/// <summary>
@@ -60,6 +69,26 @@ namespace PDFDiet
 		Closing = 9,
 		Finished = 10,
 		Error = 11,
+		Stopped = 12,
+		ReadTOC = GetTOC,
+		ChainSettings = 13,
+		AreaChecking = Analyzing,
+		InternalCompresstion = Compress,
+		FinalizingStart = Closing,
+		ERROR = Error,
+		COMPLETED = Finished,
+		CONVERTING = Converting,
+		POST_INITIALIZE = 14,
+		PROCESSED = 15,
+		CLEANING = 16,
+		DONE = Finished,
+		Processing = 17,
+		FileCompleted = Finished,
+		Ready = Waiting,
+		NowExteracting = Processing,
+		ErrorProcessEnd = Error,
+		ConvertStart = Converting,
+		CompleteProcessEnd = Finished,
 	}
 
 	/// <summary>
@@ -89,6 +118,11 @@ namespace PDFDiet
 		High_Default = 1,
 		Medium = 2,
 		Low = 3,
+		Lossless = JPEG2000,
+		High = High_Default,
+		JPEG1Less = High_Default,
+		JPEG2Less = Medium,
+		PNGLess = Low,
 	}
 
 	/// <summary>
@@ -122,6 +156,8 @@ namespace PDFDiet
 		/// </summary>
 		RTL = 0,
 		LTR = 1,
+		RightToLeft = RTL,
+		LeftToRight = LTR,
 	}
 
 	/// <summary>

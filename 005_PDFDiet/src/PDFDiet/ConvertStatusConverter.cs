@@ -32,6 +32,8 @@ namespace PDFDiet
             if (status.Equals(Resources.Status_Opened)) return ConvertStatus.Opened;
             if (status.Equals(Resources.Status_PageSplit)) return ConvertStatus.PageSplit;
             if (status.Equals(Resources.Status_Waiting)) return ConvertStatus.Waiting;
+            if (status.Equals(Resources.Status_Stopped)) return ConvertStatus.Stopped;
+            if (status.Equals(Resources.Status_ChainSettings)) return ConvertStatus.ChainSettings;
 
             return ConvertStatus.None;
         }
@@ -55,6 +57,8 @@ namespace PDFDiet
                 case ConvertStatus.Opened: return Resources.Status_Opened;
                 case ConvertStatus.PageSplit: return Resources.Status_PageSplit;
                 case ConvertStatus.Waiting: return Resources.Status_Waiting;
+                case ConvertStatus.Stopped: return Resources.Status_Stopped;
+                case ConvertStatus.ChainSettings: return Resources.Status_ChainSettings;
                 default: return Resources.Status_None;
             }
         }

@@ -2,10 +2,6 @@ using System;
 
 namespace XmlMaker
 {
-	// OCR進捗を通知を行うイベントの定義
-	public delegate void OCRProgressEventHandler( object sender, OCRProgressEventArgs e );
-	// 文字を認識したことを通知するイベントの定義
-	public delegate void FoundWordEventHandler( object sender, FoundWordEventArgs e );
 
 
 	/// <summary>

@@ -35,6 +35,7 @@ namespace XmlMaker
 		Alone = 1,
 		Horizontal = 2,
 		Vertical = 3,
+		VERTICAL_DOWNWARD = Vertical,
 	}
 
 	/// <summary>

@@ -5,7 +5,6 @@ using System.Text;
 using System.Diagnostics;
 using System.Windows;
 using System.IO;
-using SybeVo.IO;
 using SybeVo.Data;
 
 

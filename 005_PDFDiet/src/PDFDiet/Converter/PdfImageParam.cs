@@ -58,19 +58,19 @@ namespace PDFDiet.Converter
 
             PdfObject obj;
 
-            obj = pdfstream.Get(PdfName.FILTER);
+            obj = pdfstream.Get(PdfName.Filter);
             if (obj != null) { param.Filter = obj.ToString(); }
 
-            obj = pdfstream.Get(PdfName.WIDTH);
+            obj = pdfstream.Get(PdfName.Width);
             if (obj != null) { param.Width = Int32.Parse(obj.ToString()); }
 
-            obj = pdfstream.Get(PdfName.HEIGHT);
+            obj = pdfstream.Get(PdfName.Height);
             if (obj != null) { param.Height = Int32.Parse(obj.ToString()); }
 
-            obj = pdfstream.Get(PdfName.BITSPERCOMPONENT);
+            obj = pdfstream.Get(PdfName.Bitspercomponent);
             if (obj != null) { param.Bpp = Int32.Parse(obj.ToString()); }
 
-            obj = pdfstream.Get(PdfName.IMAGEMASK);
+            obj = pdfstream.Get(PdfName.Imagemask);
             if (obj != null) { param.ImageMask = Boolean.Parse(obj.ToString()); }
 
             return param;

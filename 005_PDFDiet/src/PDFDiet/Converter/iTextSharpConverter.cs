@@ -7,9 +7,10 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 
-using CodeProject.Imaging;
 
 using iTextSharp.text.pdf;
+using PRStream = iTextSharp.text.pdf.PrStream;
+using PRIndirectReference = iTextSharp.text.pdf.PrIndirectReference;
 
 using PDFDiet.Source;
 
@@ -389,9 +390,9 @@ namespace PDFDiet.Converter
         public static PdfObject FindImageInPDFDictionary(PdfDictionary pg)
         {
             //ページオブジェクト -> リソースオブジェクト
-            PdfDictionary res = (PdfDictionary)PdfReader.GetPdfObject(pg.Get(PdfName.RESOURCES));
+            PdfDictionary res = (PdfDictionary)PdfReader.GetPdfObject(pg.Get(PdfName.Resources));
             //リソースオブジェクト -> XOBJECTオブジェクト
-            PdfDictionary xobj = (PdfDictionary)PdfReader.GetPdfObject(res.Get(PdfName.XOBJECT));
+            PdfDictionary xobj = (PdfDictionary)PdfReader.GetPdfObject(res.Get(PdfName.Xobject));
 
             if (xobj != null)
             {
@@ -405,10 +406,10 @@ namespace PDFDiet.Converter
                         //indirectオブジェクト ->　画像オブジェクト
                         PdfDictionary dic = (PdfDictionary)PdfReader.GetPdfObject(xo);
                         //の　SUBTYPE 
-                        PdfName type = (PdfName)PdfReader.GetPdfObject(dic.Get(PdfName.SUBTYPE));
+                        PdfName type = (PdfName)PdfReader.GetPdfObject(dic.Get(PdfName.Subtype));
 
                         //画像オブジェクトだった
-                        if (PdfName.IMAGE.Equals(type))
+                        if (PdfName.Image.Equals(type))
                         {
                             return xo;
                         }
@@ -424,9 +425,9 @@ namespace PDFDiet.Converter
         {
             List<PdfObject> objs = new List<PdfObject>();
             //ページオブジェクト -> リソースオブジェクト
-            PdfDictionary res = (PdfDictionary)PdfReader.GetPdfObject(pg.Get(PdfName.RESOURCES));
+            PdfDictionary res = (PdfDictionary)PdfReader.GetPdfObject(pg.Get(PdfName.Resources));
             //リソースオブジェクト -> XOBJECTオブジェクト
-            PdfDictionary xobj = (PdfDictionary)PdfReader.GetPdfObject(res.Get(PdfName.XOBJECT));
+            PdfDictionary xobj = (PdfDictionary)PdfReader.GetPdfObject(res.Get(PdfName.Xobject));
 
             if (xobj != null)
             {
@@ -462,10 +463,10 @@ namespace PDFDiet.Converter
                         //indirectオブジェクト ->　画像オブジェクト
                         PdfDictionary dic = (PdfDictionary)PdfReader.GetPdfObject(xo);
                         //の　SUBTYPE 
-                        PdfName type = (PdfName)PdfReader.GetPdfObject(dic.Get(PdfName.SUBTYPE));
+                        PdfName type = (PdfName)PdfReader.GetPdfObject(dic.Get(PdfName.Subtype));
 
                         //画像オブジェクトだった
-                        if (PdfName.IMAGE.Equals(type))
+                        if (PdfName.Image.Equals(type))
                         {
                             objs.Add(xo);
                         }
@@ -491,7 +492,7 @@ namespace PDFDiet.Converter
             //画像必要なパラメータ抜き取り
             PdfStream newPdfStream = (iTextSharp.text.pdf.PdfStream)objC;
             //MEMO::Objに 見つかった。
-            byte[] bytes = iTextSharp.text.pdf.PdfReader.GetStreamBytesRaw((iTextSharp.text.pdf.PRStream)newPdfStream);
+            byte[] bytes = iTextSharp.text.pdf.PdfReader.GetStreamBytesRaw((PRStream)newPdfStream);
 
             if (bytes == null)
             {
@@ -516,7 +517,7 @@ namespace PDFDiet.Converter
 
                 case "/CCITTFaxDecode":
 
-                    var decodeParms = (PdfDictionary)((PdfDictionary)newPdfStream).Get(PdfName.DECODEPARMS);
+                    var decodeParms = (PdfDictionary)((PdfDictionary)newPdfStream).Get(PdfName.Decodeparms);
                     var k = int.Parse(decodeParms.Get(PdfName.K).ToString());//いる
 
                     return SaveCCITTDecode(filename, bytes, imageParam.Width, imageParam.Height, imageParam.Bpp, k, is180Rotate);
@@ -545,7 +546,7 @@ namespace PDFDiet.Converter
             //画像必要なパラメータ抜き取り
             PdfStream newPdfStream = (iTextSharp.text.pdf.PdfStream)objC;
             //MEMO::Objに 見つかった。
-            byte[] bytes = iTextSharp.text.pdf.PdfReader.GetStreamBytesRaw((iTextSharp.text.pdf.PRStream)newPdfStream);
+            byte[] bytes = iTextSharp.text.pdf.PdfReader.GetStreamBytesRaw((PRStream)newPdfStream);
 
 
             if (bytes == null)
@@ -586,7 +587,7 @@ namespace PDFDiet.Converter
                 case "/CCITTFaxDecode":
                     imageParam.Type = PDFSourceImageType.CCITTFaxDecode;
 
-                    var decodeParms = (PdfDictionary)((PdfDictionary)newPdfStream).Get(PdfName.DECODEPARMS);
+                    var decodeParms = (PdfDictionary)((PdfDictionary)newPdfStream).Get(PdfName.Decodeparms);
                     var k = int.Parse(decodeParms.Get(PdfName.K).ToString());//いる
                     saveFormat = ImageFormat.Tiff;
 

@@ -22,6 +22,8 @@ namespace PDFDiet.Filter
 		None = 0,
 		L2R = 1,
 		R2L = 2,
+		First = L2R,
+		Last = R2L,
 	}
 
 	/// <summary>

@@ -87,7 +87,7 @@ namespace PDFDiet.Filter
         /// コンストラクタ
         /// </summary>
         /// <param name="filter"></param>
-        public IplImageFilter(IOpenCVFilter[] filter)
+        public IplImageFilter(params IOpenCVFilter[] filter)
         {
             Initialize();
             this.Filters.AddRange(filter);

@@ -275,7 +275,7 @@ namespace PDFDiet.Source
 					// rather than an exception.
 					return new Dictionary<string, string>();
 				}
-				return reader.Info;
+				return new Dictionary<string, string>(reader.Info);
 			}
 			catch (Exception)
 			{

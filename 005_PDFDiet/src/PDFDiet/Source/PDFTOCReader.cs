@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using iTextSharp.text.pdf;
+using PRIndirectReference = iTextSharp.text.pdf.PrIndirectReference;
 using System.Text;
 using System;
 
@@ -20,13 +21,13 @@ namespace PDFDiet.Source
 
                 PdfReader reader = new PdfReader(filename);
                 PdfDictionary catalog = reader.Catalog;
-                PdfDictionary outlines = catalog.GetAsDict(PdfName.OUTLINES);
+                PdfDictionary outlines = catalog.GetAsDict(PdfName.Outlines);
                 if (outlines == null)
                 {
                     return Index;
                 }
 
-                PdfDictionary first = outlines.GetAsDict(PdfName.FIRST);
+                PdfDictionary first = outlines.GetAsDict(PdfName.First);
                 if (first == null)
                 {
                     return Index;
@@ -74,9 +75,9 @@ namespace PDFDiet.Source
                     continue;
                 }
 
-                var arr = dic.Get(PdfName.DEST) as PdfArray;
+                var arr = dic.Get(PdfName.Dest) as PdfArray;
                 int pbNum = 0;
-                foreach (PdfObject o in arr)
+                foreach (PdfObject o in arr.ArrayList)
                 {
                     if (o is PRIndirectReference)
                     {
@@ -99,7 +100,7 @@ namespace PDFDiet.Source
                     }
                 }
 
-                PdfString pdfstr = (PdfString)dic.Get(PdfName.TITLE);
+                PdfString pdfstr = (PdfString)dic.Get(PdfName.Title);
                 var strlst = new List<byte>(pdfstr.GetBytes());
                 var title = "";
                 if (strlst.Count >= 2 && strlst[0] == 0XFE && strlst[1] == 0XFF)
@@ -116,12 +117,12 @@ namespace PDFDiet.Source
                 var child = new TOC() { Parent = parent, Page = pbNum, Depth = depth, Title = title };
                 parent.Child.Add(child);
 
-                PdfDictionary nextChild = dic.GetAsDict(PdfName.NEXT);
+                PdfDictionary nextChild = dic.GetAsDict(PdfName.Next);
                 if (nextChild != null)
                 {
                     pending.Push(Tuple.Create(parent, depth, nextChild));
                 }
-                PdfDictionary firstChild = dic.GetAsDict(PdfName.FIRST);
+                PdfDictionary firstChild = dic.GetAsDict(PdfName.First);
                 if (firstChild != null)
                 {
                     pending.Push(Tuple.Create(child, depth + 1, firstChild));

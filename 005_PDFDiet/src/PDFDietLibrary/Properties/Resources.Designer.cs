@@ -883,6 +883,28 @@ namespace PDFDietLibrary.Properties
         }
 
         /// <summary>
+        ///   停止 を検索します。
+        /// </summary>
+        public static string Status_Stopped
+        {
+            get
+            {
+                return ResourceManager.GetString("Status_Stopped", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   フィルタ設定中 を検索します。
+        /// </summary>
+        public static string Status_ChainSettings
+        {
+            get
+            {
+                return ResourceManager.GetString("Status_ChainSettings", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   待機 を検索します。
         /// </summary>
         public static string Status_Waiting

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using iTextSharp.text.pdf;
+using PRStream = iTextSharp.text.pdf.PrStream;
+using PRIndirectReference = iTextSharp.text.pdf.PrIndirectReference;
 
 namespace SybeVo.PDF
 {
@@ -30,7 +32,7 @@ namespace SybeVo.PDF
         {
             try
             {
-                PRIndirectReference r = (PRIndirectReference)dic.Get(PdfName.CONTENTS);
+                PRIndirectReference r = (PRIndirectReference)dic.Get(PdfName.Contents);
                 if (r == null) { return new double[] { }; }
                 int i = r.Number;
                 PdfStream pstream = (PdfStream)reader.GetPdfObject(i);
@@ -104,9 +106,9 @@ namespace SybeVo.PDF
         }
         public static double GetRotateDegreee(PdfDictionary pg)
         {
-            if (pg.Contains(PdfName.ROTATE))
+            if (pg.Contains(PdfName.Rotate))
             {
-                PdfNumber o1 = pg.GetAsNumber(PdfName.ROTATE);
+                PdfNumber o1 = pg.GetAsNumber(PdfName.Rotate);
                 return o1.DoubleValue;
             }
             return double.NaN;
