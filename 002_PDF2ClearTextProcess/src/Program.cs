@@ -224,8 +224,6 @@ namespace PDF2ClearTextProcess
                 FinishedCount = 0;
                 TotalCount = source.MaxPages;
 
-                // Carries the source's Producer value over to the output file.
-                iTextSharp.text.Version.CustomizedVersion = pdfProducer;
                 // The default size only lasts until GetImage sets a page size for the first real
                 // page.
                 Document doc = new Document(); // サイズは一旦デフォルト値で作っておき、画像入るたびに生成
@@ -234,6 +232,8 @@ namespace PDF2ClearTextProcess
                 // Zero margins let the image placed at 0,0 fill the page exactly.
                 doc.SetMargins(0.0f, 0, 0.0f, 0.0f);
                 doc.AddCreator(pdfCreator);
+                // Carries the source's Producer value over to the output file.
+                doc.AddProducer(pdfProducer);
                 doc.AddAuthor(pdfAuthor);
                 doc.AddCreationDate();
                 doc.AddKeywords(pdfKeywords);
@@ -288,7 +288,7 @@ namespace PDF2ClearTextProcess
                     
                     // GetImage must come before NewPage, because a page size set with SetPageSize
                     // applies only to the next page that is opened.
-                    Image image = GetImage(doc, imagefullpath);
+                    Image image = GetImage(doc, imagefullpath, container.Image.HorizontalResolution);
                     doc.NewPage();
                     // PDFに目次を入れる
                     if(toc != null)
@@ -456,7 +456,7 @@ namespace PDF2ClearTextProcess
         /// Loads the saved JPEG, fixes its position at the page origin and sets the page size that
         /// the next NewPage will use.
         /// </summary>
-        private Image GetImage(Document doc, string imagepath)
+        private Image GetImage(Document doc, string imagepath, float sourceDpi)
         {
             using (FileStream fs0 = System.IO.File.OpenRead(imagepath))
             {
@@ -464,7 +464,8 @@ namespace PDF2ClearTextProcess
                 image.Alignment = Image.UNDERLYING;
                 // Scales pixels to points by 72 over the horizontal DPI: at 300 DPI this is 24
                 // percent, so 2550 px becomes 612 pt, and the same percentage applies to height.
-                image.ScalePercent(72f / image.DpiX * 100f);
+                // A JPEG saved by Mono's libgdiplus carries no DPI; the source page's is used then.
+                image.ScalePercent(72f / (image.DpiX > 0 ? image.DpiX : sourceDpi) * 100f);
                 image.SetAbsolutePosition(0, 0);
                 float markscanWidth = image.PlainWidth;
                 float markscanHeight = image.PlainHeight;

@@ -8,7 +8,7 @@ using FreeImageAPI;
 
 namespace OpenCvSharp
 {
-    public static class Cv
+    public static partial class Cv
     {
         /// <summary>Colour to 1-channel gray (weights 0.299 R, 0.587 G, 0.114 B).</summary>
         public static void CvtColor(IplImage src, IplImage dst, ColorConversion code)

@@ -151,12 +151,13 @@ namespace PDFDiet
 	/// </summary>
 	public enum PageProgressionDirection
 	{
+		// Declared ahead of RTL so that ToString() of 0 stays "RTL" (the ePub and Mobi makers write it).
+		RightToLeft = RTL,
 		/// <summary>
 		/// This enum has no None member, so RTL, being 0, is the default.
 		/// </summary>
 		RTL = 0,
 		LTR = 1,
-		RightToLeft = RTL,
 		LeftToRight = LTR,
 	}
 
