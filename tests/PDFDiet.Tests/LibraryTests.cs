@@ -56,7 +56,7 @@ namespace PDFDiet.Tests
         [Fact]
         public void PageDirectionPrintsAsPackageValue()
         {
-            Assert.Equal("rtl", new Parameter().PageProgressionDirection.ToString().ToLower());
+            Assert.Equal("rtl", TestBook.Profile(BookMakerType.PDF).PageProgressionDirection.ToString().ToLower());
             Assert.Equal("ltr", PageProgressionDirection.LeftToRight.ToString().ToLower());
         }
     }
@@ -66,7 +66,7 @@ namespace PDFDiet.Tests
         [Fact]
         public void WorkerNamesPickTheSameSinks()
         {
-            var p = new Parameter();
+            Parameter p = null;
             Assert.IsType<ZipSink>(SinkFactory.GetSink(BookMakerType.PDFDietBook, p));
             Assert.IsType<ePubSink>(SinkFactory.GetSink(BookMakerType.PDFDietBook_EPub, p));
             Assert.IsType<MobiSink>(SinkFactory.GetSink(BookMakerType.PDFDietBook_Mobi, p));
