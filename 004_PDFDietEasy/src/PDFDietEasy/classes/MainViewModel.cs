@@ -147,7 +147,7 @@ namespace PDFDietEasy.classes
             w.listBox.ItemTemplate = ProcessTemplate();
 
             w.MaxProcess_Slider.Minimum = 1;
-            w.MaxProcess_Slider.Maximum = Environment.ProcessorCount;
+            w.MaxProcess_Slider.Maximum = Math.Max(Environment.ProcessorCount, MaxProcess);
             w.MaxProcess_Slider.IsSnapToTickEnabled = true;
             w.MaxProcess_Slider.TickFrequency = 1;
             w.MaxProcess_Slider.SetBinding(Slider.ValueProperty,

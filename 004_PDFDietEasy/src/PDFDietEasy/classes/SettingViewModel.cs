@@ -243,7 +243,7 @@ namespace PDFDietEasy.classes
             };
             w.MaxProcess_TextBlock.Text = Resources.MaxProcess_Title;
             w.MaxProcess_Slider.Minimum = 1;
-            w.MaxProcess_Slider.Maximum = Environment.ProcessorCount;
+            w.MaxProcess_Slider.Maximum = Math.Max(Environment.ProcessorCount, SelectedProfile.Parameter.MaxProcess);
             w.MaxProcess_Slider.IsSnapToTickEnabled = true;
             w.MaxProcess_Slider.TickFrequency = 1;
 
