@@ -34,12 +34,3 @@ using System.Windows;
 //
 [assembly: AssemblyVersion("2013.10.5.1")]
 [assembly: AssemblyFileVersion("2013.10.5.1")]
-[assembly: ThemeInfo(
-    ResourceDictionaryLocation.None, //テーマ固有のリソース ディクショナリが置かれている場所
-                                     //(リソースがページ、
-                                     //またはアプリケーション リソースにない場合に使用されます)
-    ResourceDictionaryLocation.SourceAssembly //汎用のリソース ディクショナリが置かれている場所
-                                              //(リソースがページ、
-                                              //アプリケーション、またはいずれのテーマ固有の
-                                              //リソース ディクショナリにもない場合に使用されます)
-)]

@@ -4,7 +4,9 @@
  * Save writes the current parameters back to that file.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using SybeVo.Data;
 
@@ -47,13 +49,23 @@ namespace PDFDietEasy.classes
                         _Parameter = new PDFDiet.Parameter();
                         // The default reader list comes from the shared profile manager, so
                         // App.ProfileManager must exist before the first access.
-                        _Parameter.DocReaders = App.ProfileManager.DocReaders;
+                        _Parameter.DocReaders = GetDocReaders();
                     }
                 }
                 return _Parameter;
             }
         }
 
+
+        /// <summary>
+        /// The shared device list; apart from the Parameter getter, so that the getter compiles
+        /// where the WPF App type cannot be loaded (Mono).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static List<PDFDiet.DocReader> GetDocReaders()
+        {
+            return App.ProfileManager.DocReaders;
+        }
 
         public Profile()
 		{
