@@ -15,10 +15,11 @@ namespace PDFDiet.Tests
             return new Profile { Title = "default", Filename = Path.Combine(TestBook.BinFolder, "settings-default.xml") };
         }
 
-        private static T RunToEnd<T>(T job) where T : BaseProcess
+        /// <summary>Starts the job and waits for its last property change: a job ends by clearing Enabled, the line that ends it may set one more.</summary>
+        private static T RunToEnd<T>(T job, string lastProperty = "Enabled") where T : BaseProcess
         {
             var ended = new ManualResetEvent(false);
-            job.PropertyChanged += (s, e) => { if (e.PropertyName == "Enabled" && !job.Enabled) ended.Set(); };
+            job.PropertyChanged += (s, e) => { if (e.PropertyName == lastProperty && !(lastProperty == "Enabled" && job.Enabled)) ended.Set(); };
             // The workers are started by their bare names, as they sit beside PDFDietEasy.exe; Mono
             // finds such a name in the current folder when the file may be executed.
             System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(TestBook.BinFolder, "PDFDietProcess.exe") + "\" \"" + Path.Combine(TestBook.BinFolder, "PDF2ClearTextProcess.exe") + "\"").WaitForExit();
@@ -41,7 +42,7 @@ namespace PDFDiet.Tests
         {
             using (var book = new TestBook())
             {
-                var job = RunToEnd(new CompressProcess { SourcePath = book.ImageFolder("story", 3), Profile = DefaultProfile() });
+                var job = RunToEnd(new CompressProcess { SourcePath = book.ImageFolder("story", 3), Profile = DefaultProfile() }, "OutputPath");
 
                 Assert.Equal(ConvertStatus.FileCompleted, job.Status);
                 Assert.Equal(book.Path("story-converted.pdf"), job.OutputPath);
@@ -54,7 +55,7 @@ namespace PDFDiet.Tests
         [Fact]
         public void CompressProcessOnMissingFileEndsInErrorWithWorkersMessage()
         {
-            var job = RunToEnd(new CompressProcess { SourcePath = "/nonexistent/book.pdf", Profile = DefaultProfile() });
+            var job = RunToEnd(new CompressProcess { SourcePath = "/nonexistent/book.pdf", Profile = DefaultProfile() }, "ErrorMessage");
 
             Assert.Equal(ConvertStatus.Error, job.Status);
             Assert.Equal(PDFDietProcess.Properties.Resources.InvalidCommandLineSource, job.ErrorMessage);
