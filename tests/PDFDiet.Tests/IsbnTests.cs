@@ -91,7 +91,7 @@ namespace PDFDiet.Tests
                     finally
                     {
                         WebRequest.DefaultWebProxy = proxy;
-                        service.Kill();
+                        if (!service.HasExited) service.Kill();
                         service.WaitForExit();
                     }
                 }
