@@ -81,15 +81,7 @@ namespace PDFDiet.Tests
                 File.WriteAllText(folder + ".txt", "1,Opening\n3,Closing\n");
                 string outDir = book.Path("out");
                 Directory.CreateDirectory(outDir);
-                var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(TestBook.BinFolder, "PDFDietProcess.exe") + "\" \"" + folder + "\" -o \"" + outDir + "\" -s " + settings)
-                {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                    WorkingDirectory = TestBook.BinFolder,
-                };
-                if (comSpec != null) psi.EnvironmentVariables["ComSpec"] = comSpec;
-                string printed;
-                using (var p = Process.Start(psi)) { printed = p.StandardOutput.ReadToEnd(); p.WaitForExit(); }
+                string printed = TestBook.Run("PDFDietProcess.exe", "\"" + folder + "\" -o \"" + outDir + "\" -s " + settings, comSpec);
                 string output = Path.Combine(outDir, "Book-converted." + ext);
                 Assert.True(File.Exists(output), printed);
                 return output;

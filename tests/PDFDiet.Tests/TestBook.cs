@@ -112,8 +112,8 @@ namespace PDFDiet.Tests
             return p;
         }
 
-        /// <summary>Runs a program of the suite under Mono and returns what it printed.</summary>
-        public static string Run(string exe, string arguments)
+        /// <summary>Runs a program of the suite under Mono and returns what it printed; comSpec sets %ComSpec% for it.</summary>
+        public static string Run(string exe, string arguments, string comSpec = null)
         {
             var psi = new ProcessStartInfo("mono", "\"" + System.IO.Path.Combine(BinFolder, exe) + "\" " + arguments)
             {
@@ -122,6 +122,7 @@ namespace PDFDiet.Tests
                 RedirectStandardInput = true,
                 WorkingDirectory = BinFolder,
             };
+            if (comSpec != null) psi.EnvironmentVariables["ComSpec"] = comSpec;
             using (var p = Process.Start(psi))
             {
                 p.StandardInput.Close();
