@@ -1,18 +1,17 @@
 #!/bin/sh
-# Stand-in for GhostscriptDownloader's install: puts the system's Ghostscript (Debian package
-# libgs10 / ghostscript) beside a program the way the downloader lays it out:
-#   <folder>/gsdll32.dll          the Ghostscript library (libgs.so)
-#   <folder>/gslib/Resource       Ghostscript's Resource folder
-#   <folder>/gslib/iccprofiles    its ICC profiles
-#   <folder>/gslib/kanji          (empty; Debian ships no kanji folder)
+# Stand-in for GhostscriptDownloader's install, for the tests' build: makes the Ghostscript archive
+# (stubs/DownloadSite/make-gs-zip.sh) and copies it beside a program as ExtractGS does:
+# gs9.04/bin/gsdll32.dll to <folder>/gsdll32.dll, gs9.04/kanji, Resource and iccprofiles to <folder>/gslib/.
 # Usage: install-gs.sh <folder of the exe>
 set -e
 dir="$1"
-lib=$(dpkg -L libgs10 | grep '/libgs\.so\.10$' | head -n 1)
-share=$(dirname "$(dpkg -L libgs10-common | grep '/Resource/Init$' | head -n 1)")
-share=$(dirname "$share")
-mkdir -p "$dir/gslib/kanji"
-cp -L "$lib" "$dir/gsdll32.dll"
-rm -rf "$dir/gslib/Resource" "$dir/gslib/iccprofiles"
-cp -rL "$share/Resource" "$dir/gslib/Resource"
-cp -rL "$share/iccprofiles" "$dir/gslib/iccprofiles"
+work=$(mktemp -d)
+sh "$(dirname "$0")/../DownloadSite/make-gs-zip.sh" "$work"
+unzip -q "$work/gs904w32full-gpl.zip" -d "$work"
+mkdir -p "$dir/gslib"
+cp "$work/gs9.04/bin/gsdll32.dll" "$dir/gsdll32.dll"
+for d in kanji Resource iccprofiles; do
+  rm -rf "$dir/gslib/$d"
+  cp -r "$work/gs9.04/$d" "$dir/gslib/$d"
+done
+rm -rf "$work"

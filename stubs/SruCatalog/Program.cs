@@ -1,13 +1,13 @@
 // Stand-in for the national library's SRU catalogue service (iss.ndl.go.jp/api/sru): a small HTTP
 // service on a loopback port that answers searchRetrieve requests for query=isbn="..." with a Dublin
 // Core record from a tab-separated catalogue file. Requests reach it as proxy-form requests
-// (http_proxy=http://127.0.0.1:<port>) as well as directly.
+// (http_proxy=http://127.0.0.1:<port>) as well as directly (LoopbackHttp.cs).
 using System;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Xml.Linq;
+using Stubs;
 
 namespace SruCatalog
 {
@@ -31,44 +31,17 @@ namespace SruCatalog
             string catalog = args.Length > 1 ? args[1]
                 : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "catalog.txt");
 
-            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            Console.WriteLine("SRU catalogue on http://127.0.0.1:{0}/ from {1}", port, catalog);
-            while (true)
-            {
-                using (TcpClient client = listener.AcceptTcpClient())
-                {
-                    try
-                    {
-                        Serve(client.GetStream(), catalog);
-                    }
-                    catch (Exception ex)
-                    {
-                        Console.WriteLine("error: " + ex.Message);
-                    }
-                }
-            }
+            LoopbackHttp.Serve(port, string.Format("SRU catalogue on http://127.0.0.1:{0}/ from {1}", port, catalog),
+                (stream, url, target) => Serve(stream, url, target, catalog));
+            return 0;
         }
 
-        static void Serve(NetworkStream stream, string catalog)
+        static void Serve(NetworkStream stream, Uri url, string target, string catalog)
         {
-            // Request line and headers, up to the empty line; a GET has no body.
-            string requestLine = ReadLine(stream);
-            while (ReadLine(stream).Length > 0)
-            {
-            }
-            string[] parts = requestLine.Split(' ');
-            if (parts.Length < 2 || parts[0] != "GET")
-            {
-                Write(stream, "405 Method Not Allowed", "text/plain", Encoding.UTF8.GetBytes("GET only\n"));
-                return;
-            }
-            // Proxy form carries the whole URL, origin form only the path and query.
-            Uri uri = new Uri(new Uri("http://localhost/"), parts[1]);
-            string isbn = GetIsbn(uri.Query);
+            string isbn = GetIsbn(url.Query);
             string[] record = isbn == null ? null : Lookup(catalog, isbn);
-            Console.WriteLine("{0} -> {1}", parts[1], record == null ? "0 records" : record[1]);
-            Write(stream, "200 OK", "text/xml; charset=utf-8", Response(record));
+            Console.WriteLine("{0} -> {1}", target, record == null ? "0 records" : record[1]);
+            LoopbackHttp.Write(stream, "200 OK", "text/xml; charset=utf-8", Response(record));
         }
 
         /// <summary>The ISBN of query=isbn="..." in the query string, or null.</summary>
@@ -139,30 +112,6 @@ namespace SruCatalog
                 }
                 return ms.ToArray();
             }
-        }
-
-        static string ReadLine(NetworkStream stream)
-        {
-            StringBuilder sb = new StringBuilder();
-            int b;
-            while ((b = stream.ReadByte()) >= 0 && b != '\n')
-            {
-                if (b != '\r')
-                {
-                    sb.Append((char)b);
-                }
-            }
-            return sb.ToString();
-        }
-
-        static void Write(NetworkStream stream, string status, string contentType, byte[] body)
-        {
-            string head = "HTTP/1.1 " + status + "\r\nContent-Type: " + contentType
-                + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
-            byte[] h = Encoding.ASCII.GetBytes(head);
-            stream.Write(h, 0, h.Length);
-            stream.Write(body, 0, body.Length);
-            stream.Flush();
         }
     }
 }

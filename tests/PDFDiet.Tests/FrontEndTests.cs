@@ -103,5 +103,21 @@ namespace PDFDiet.Tests
                 if (!hadDefault) File.Delete(defaultFile);
             }
         }
+
+        [Fact]
+        public void CheckVerupReportsANewVersionOnlyWhenTheSitesVersionDiffers()
+        {
+            using (var site = new TestBook())
+            using (new TestBook.Service("DownloadSite", "\"" + site.Folder + "\""))
+            {
+                File.WriteAllText(site.Path("version.txt"), "2099.1.1.1");
+                Assert.True(new CheckVerup { UseProxy = true }.Check());
+
+                File.WriteAllText(site.Path("version.txt"), typeof(CheckVerup).Assembly.GetName().Version.ToString());
+                var same = new CheckVerup { UseProxy = true };
+                Assert.False(same.Check());
+                Assert.Null(same.Exception);
+            }
+        }
     }
 }

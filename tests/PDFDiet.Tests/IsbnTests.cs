@@ -1,9 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using PDFDiet.Source;
 using PDFDietLibrary.Misc;
@@ -59,41 +56,18 @@ namespace PDFDiet.Tests
                 string catalog = book.Path("catalog.txt");
                 File.WriteAllText(catalog, Isbn + "\t本の題 : 副題\t著者 一\t分類\t出版社\n"
                     + "9784000000024\t〓\t誰か\t何か\tどこか\n", Encoding.UTF8);
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                string exe = Path.GetFullPath(Path.Combine(TestBook.BinFolder, "../../../../../stubs/SruCatalog/bin/Debug/net48/SruCatalog.exe"));
-                var psi = new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"", exe, port, catalog))
+                using (new TestBook.Service("SruCatalog", "\"" + catalog + "\""))
                 {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                };
-                var proxy = WebRequest.DefaultWebProxy;
-                using (var service = Process.Start(psi))
-                {
-                    try
-                    {
-                        service.StandardOutput.ReadLine(); // listening
-                        WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+                    var data = ISBNDownloader.Start(Isbn);
+                    Assert.Equal("本の題", data.Title);
+                    Assert.Equal("副題", data.SubTitle);
+                    Assert.Equal("著者 一", data.Creator);
+                    Assert.Equal("分類", data.Subject);
+                    Assert.Equal("出版社", data.Publisher);
 
-                        var data = ISBNDownloader.Start(Isbn);
-                        Assert.Equal("本の題", data.Title);
-                        Assert.Equal("副題", data.SubTitle);
-                        Assert.Equal("著者 一", data.Creator);
-                        Assert.Equal("分類", data.Subject);
-                        Assert.Equal("出版社", data.Publisher);
-
-                        var blanked = ISBNDownloader.Start("9784000000024");
-                        Assert.True(blanked.IsEmpty);
-                        Assert.Equal("", blanked.Creator + blanked.Subject + blanked.Publisher);
-                    }
-                    finally
-                    {
-                        WebRequest.DefaultWebProxy = proxy;
-                        if (!service.HasExited) service.Kill();
-                        service.WaitForExit();
-                    }
+                    var blanked = ISBNDownloader.Start("9784000000024");
+                    Assert.True(blanked.IsEmpty);
+                    Assert.Equal("", blanked.Creator + blanked.Subject + blanked.Publisher);
                 }
             }
         }

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using iTextSharp.text.pdf;
 using SybeVo.Data;
 
@@ -135,6 +137,37 @@ namespace PDFDiet.Tests
         public void Dispose()
         {
             try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+
+        /// <summary>A web-service stand-in of stubs/ on a free loopback port, the web proxy while it runs.</summary>
+        public sealed class Service : IDisposable
+        {
+            readonly Process process;
+            readonly IWebProxy proxy = WebRequest.DefaultWebProxy;
+
+            public Service(string name, string arguments)
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                string exe = System.IO.Path.GetFullPath(System.IO.Path.Combine(BinFolder, "../../../../../stubs", name, "bin/Debug/net48", name + ".exe"));
+                process = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} {2}", exe, port, arguments))
+                {
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                });
+                process.StandardOutput.ReadLine(); // listening
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+            }
+
+            public void Dispose()
+            {
+                WebRequest.DefaultWebProxy = proxy;
+                if (!process.HasExited) process.Kill();
+                process.WaitForExit();
+                process.Dispose();
+            }
         }
     }
 }
