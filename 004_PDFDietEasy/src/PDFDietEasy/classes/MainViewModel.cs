@@ -170,14 +170,8 @@ namespace PDFDietEasy.classes
             FrameworkElementFactory panel = new FrameworkElementFactory(typeof(StackPanel));
             panel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
 
-            FrameworkElementFactory name = new FrameworkElementFactory(typeof(TextBlock));
-            name.SetBinding(TextBlock.TextProperty, new Binding("SourcePath"));
-            panel.AppendChild(name);
-
-            FrameworkElementFactory status = new FrameworkElementFactory(typeof(TextBlock));
-            status.SetValue(FrameworkElement.MarginProperty, new Thickness(8, 0, 0, 0));
-            status.SetBinding(TextBlock.TextProperty, new Binding("Status"));
-            panel.AppendChild(status);
+            AppendText(panel, "SourcePath", 0);
+            AppendText(panel, "Status", 8);
 
             FrameworkElementFactory bar = new FrameworkElementFactory(typeof(ProgressBar));
             bar.SetValue(FrameworkElement.WidthProperty, 100.0);
@@ -186,12 +180,20 @@ namespace PDFDietEasy.classes
             bar.SetBinding(ProgressBar.ValueProperty, new Binding("FinishedCount"));
             panel.AppendChild(bar);
 
-            FrameworkElementFactory error = new FrameworkElementFactory(typeof(TextBlock));
-            error.SetValue(FrameworkElement.MarginProperty, new Thickness(8, 0, 0, 0));
-            error.SetBinding(TextBlock.TextProperty, new Binding("ErrorMessage"));
-            panel.AppendChild(error);
+            AppendText(panel, "ErrorMessage", 8);
 
             return new DataTemplate { VisualTree = panel };
+        }
+
+        /// <summary>
+        /// A text bound to the job's property, the given space to its left.
+        /// </summary>
+        private static void AppendText(FrameworkElementFactory panel, string property, double left)
+        {
+            FrameworkElementFactory text = new FrameworkElementFactory(typeof(TextBlock));
+            text.SetValue(FrameworkElement.MarginProperty, new Thickness(left, 0, 0, 0));
+            text.SetBinding(TextBlock.TextProperty, new Binding(property));
+            panel.AppendChild(text);
         }
     }
 }
