@@ -156,8 +156,8 @@ namespace Image2PDF
         private Point startPoint;
         private void Window_ManipulationDelta(object sender, System.Windows.Input.ManipulationDeltaEventArgs e)
         {
-            Left += e.CumulativeManipulation.Translation.X;
-            Top += e.CumulativeManipulation.Translation.Y;
+            Left += e.DeltaManipulation.Translation.X;
+            Top += e.DeltaManipulation.Translation.Y;
         }
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
@@ -216,7 +216,7 @@ namespace Image2PDF
                 {
                     break;
                 }
-                string folderPath = args[index];
+                string folderPath = args[index].TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar);
 
                 //フォルダが渡された場合のみ処理する
                 if (!System.IO.File.Exists(folderPath) && System.IO.Directory.Exists(folderPath))
@@ -402,6 +402,16 @@ namespace Image2PDF
                         bw.DoWork += delegate(object s, DoWorkEventArgs args)
                         {
                             Start(GetFolders(commandlineArgs), scansnap, multithread, visibletitlenumber);
+                        };
+                        // A failure outside a folder's conversion ends the worker: it is shown and
+                        // the application closes.
+                        bw.RunWorkerCompleted += delegate(object s, RunWorkerCompletedEventArgs args)
+                        {
+                            if (args.Error != null)
+                            {
+                                System.Windows.MessageBox.Show(args.Error.Message);
+                                Shutdown();
+                            }
                         };
                         bw.RunWorkerAsync();
                     },

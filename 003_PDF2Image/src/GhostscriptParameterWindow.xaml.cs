@@ -119,8 +119,8 @@ namespace PDF2Image
         // マウスドラッグ
         private void Window_ManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
-            Left = Left + e.CumulativeManipulation.Translation.X;
-            Top = Top + e.CumulativeManipulation.Translation.Y;
+            Left = Left + e.DeltaManipulation.Translation.X;
+            Top = Top + e.DeltaManipulation.Translation.Y;
         }
 
         private bool NowMouseDown = false;

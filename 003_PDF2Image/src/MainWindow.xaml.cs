@@ -112,10 +112,10 @@ namespace PDF2Image
         // マウスドラッグ
         private void Window_ManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
-            // Touch drag adds the cumulative translation of the manipulation to the window
+            // Touch drag adds the translation since the previous manipulation event to the window
             // position.
-            Left = Left + e.CumulativeManipulation.Translation.X;
-            Top = Top + e.CumulativeManipulation.Translation.Y;
+            Left = Left + e.DeltaManipulation.Translation.X;
+            Top = Top + e.DeltaManipulation.Translation.Y;
         }
 
         private bool NowMouseDown = false;
@@ -227,14 +227,14 @@ namespace PDF2Image
                 // The dialog has to run on the UI thread, so it is posted there while the worker
                 // spins below until the posted action clears wait; a rejected dialog sets abort
                 // and this file is skipped.
+                wait = true;
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     var result = OpenGhostscriptConverterDialog(converter as GhostScriptConverter);
+                    abort = result == false;
+                    if (!abort) gsSettings = (converter as GhostScriptConverter).Settings;
                     wait = false;
-                    if (result == false) { abort = true; return; }
-                    gsSettings = (converter as GhostScriptConverter).Settings;
                 }));
-                wait = true;
                 while (wait) { Thread.Sleep(1); }
                 if (abort) return;
             }

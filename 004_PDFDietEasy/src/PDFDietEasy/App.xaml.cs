@@ -166,12 +166,12 @@ namespace PDFDietEasy {
 				folderBrowserDialog.SelectedPath = "";
 				folderBrowserDialog.RootFolder = System.Environment.SpecialFolder.Desktop;
 			}
-			if(folderBrowserDialog.SelectedPath != System.Environment.GetFolderPath(
-				System.Environment.SpecialFolder.Desktop)) {
-
-				curParam.SelectedPath = folderBrowserDialog.SelectedPath;
-			}
 			if(folderBrowserDialog.ShowDialog() == DialogResult.OK) {
+				if(folderBrowserDialog.SelectedPath != System.Environment.GetFolderPath(
+					System.Environment.SpecialFolder.Desktop)) {
+
+					curParam.SelectedPath = folderBrowserDialog.SelectedPath;
+				}
 				return folderBrowserDialog.SelectedPath;
 			} else {
 				return "";

@@ -23,8 +23,8 @@ namespace PDFDietEasy
 
         private void Window_ManipulationDelta(object sender, System.Windows.Input.ManipulationDeltaEventArgs e)
         {
-            Left += e.CumulativeManipulation.Translation.X;
-            Top += e.CumulativeManipulation.Translation.Y;
+            Left += e.DeltaManipulation.Translation.X;
+            Top += e.DeltaManipulation.Translation.Y;
         }
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)

@@ -45,8 +45,8 @@ namespace PDFDietEasy
         private void Window_ManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
             // Move the Window with the manipulation
-            this.Left += e.CumulativeManipulation.Translation.X;
-            this.Top += e.CumulativeManipulation.Translation.Y;
+            this.Left += e.DeltaManipulation.Translation.X;
+            this.Top += e.DeltaManipulation.Translation.Y;
         }
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
@@ -137,7 +137,6 @@ namespace PDFDietEasy
                 {
                     (story as System.Windows.Media.Animation.Storyboard).Begin();
                 }
-                SettingViewModel.SetSource(@"r:\work\1.pdf");
             }
         }
     }

@@ -42,7 +42,7 @@ namespace PDFDietEasy.classes {
 					return false;
 				}
 
-				string latestVersion = Encoding.UTF8.GetString(data);
+				string latestVersion = Encoding.UTF8.GetString(data).Trim('\uFEFF', '\r', '\n', ' ');
 				if(string.IsNullOrEmpty(latestVersion)) {
 					return false;
 				}

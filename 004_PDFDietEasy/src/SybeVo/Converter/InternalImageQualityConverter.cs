@@ -35,6 +35,9 @@ namespace SybeVo.Converter {
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
 			if("list".Equals(parameter)) {
 				IEnumerable<PDFDiet.InternalImageQuality> list = value as IEnumerable<PDFDiet.InternalImageQuality>;
+				if(list == null) {
+					return null;
+				}
 				List<string> result = new List<string>();
 				foreach(var l in list) {
 					if(l == InternalImageQuality.High) {
