@@ -46,8 +46,9 @@ namespace PDFDietEasy.classes
 					RedirectStandardOutput = true,
 				};
 				StringBuilder psArg = new StringBuilder();
-                // The path is quoted so spaces survive, e.g. C:\My Books\a.pdf is passed as "C:\My
-                // Books\a.pdf" followed by a space.
+                // The path is quoted so spaces survive, e.g. C:\My Books\a.pdf is passed as "C:\\My
+                // Books\\a.pdf" followed by a space: backslashes are doubled, as CompressProcess
+                // does, so that one ending a folder such as C:\ does not escape the closing quote.
                 psArg.Append( String.Format("\"{0}\" ", SourcePath ) );
                 
                 // The -o option is added only when an output folder is set.
@@ -55,7 +56,7 @@ namespace PDFDietEasy.classes
                 {
                     psArg.Append(String.Format("-o \"{0}\" ", this.OutputFolder));
                 }
-				psInfo.Arguments = psArg.ToString();
+				psInfo.Arguments = psArg.ToString().Replace(@"\", @"\\");
 				process = new Process();
 				process.Exited += new EventHandler(process_Exited);
 				process.ErrorDataReceived += new DataReceivedEventHandler(process_ErrorDataReceived);
