@@ -430,7 +430,7 @@ namespace PDF2ClearTextProcess
                     float fTop = direction == LineDirection.VERTICAL_DOWNWARD ? (float)top : (float)centerY;
                     // For horizontal text the baseline is moved down by the font size, added
                     // before the coordinates are scaled.
-                    fTop += direction == LineDirection.VERTICAL_DOWNWARD ? 0 : ln.FontSize;
+                    fTop += direction == LineDirection.VERTICAL_DOWNWARD ? 0 : fontSize;
                     fLeft *= zoomFactor;
                     fTop *= zoomFactor;
                     // OCR measures y downward from the top, while PDF measures upward from the
