@@ -68,21 +68,38 @@ namespace PDFDiet.Tests
         }
     }
 
+    public class TOCTests
+    {
+        [Fact]
+        public void NavPointsOfTextFileAreWellFormedXml()
+        {
+            using (var book = new TestBook())
+            {
+                // A heading line without a page, a title with an ampersand, an entry past the last page.
+                File.WriteAllText(book.Path("toc.txt"), "Contents\n1,Q & A\n,2,Inner\n9,Appendix\n");
+                TOC toc = TOCReader.Read(book.Path("toc.txt"), int.MaxValue, TestBook.Profile(BookMakerType.ePub));
+                // the NCX template opens the navPoint that the root entry closes
+                var ncx = System.Xml.Linq.XElement.Parse("<navMap><navPoint>" + toc.ToNavPoint(new[] { "p1.xhtml", "p2.xhtml" }, "") + "</navMap>");
+                Assert.Equal(new[] { "Q & A", "Inner" }, ncx.Descendants("text").Select(t => t.Value).ToArray());
+            }
+        }
+    }
+
     public class WorkerBookTests
     {
         /// <summary>Runs PDFDietProcess.exe with the shipped profile for the type on a 3-page folder with a TOC file.</summary>
-        static string Convert(TestBook book, BookMakerType type, string ext, string comSpec = null)
+        static string Convert(TestBook book, BookMakerType type, string ext, string comSpec = null, string name = "Book")
         {
             string settings = "settings-" + ext + "-test.xml";
             SybeVo.Data.LocalSettings.Save(TestBook.Profile(type), Path.Combine(TestBook.BinFolder, settings));
             try
             {
-                string folder = book.ImageFolder("Book", 3);
+                string folder = book.ImageFolder(name, 3);
                 File.WriteAllText(folder + ".txt", "1,Opening\n3,Closing\n");
                 string outDir = book.Path("out");
                 Directory.CreateDirectory(outDir);
                 string printed = TestBook.Run("PDFDietProcess.exe", "\"" + folder + "\" -o \"" + outDir + "\" -s " + settings, comSpec);
-                string output = Path.Combine(outDir, "Book-converted." + ext);
+                string output = Path.Combine(outDir, name + "-converted." + ext);
                 Assert.True(File.Exists(output), printed);
                 return output;
             }
@@ -117,6 +134,21 @@ namespace PDFDiet.Tests
                 Assert.Contains("Opening", ncx);
                 Assert.Contains("Closing", ncx);
                 Assert.Equal(3, zip.Entries.Count(e => e.FileName.EndsWith(".xhtml") && !e.FileName.EndsWith("toc.xhtml")));
+            }
+        }
+
+        [Fact]
+        public void AmpersandInBookNameKeepsEPubAndMobiXmlValid()
+        {
+            using (var book = new TestBook())
+            using (var zip = Ionic.Zip.ZipFile.Read(Convert(book, BookMakerType.ePub, "epub", name: "Q&A")))
+            {
+                foreach (var e in zip.Entries.Where(e => e.FileName.EndsWith(".opf") || e.FileName.EndsWith(".ncx") || e.FileName.EndsWith(".xhtml")))
+                {
+                    var xml = System.Xml.Linq.XDocument.Load(System.Xml.XmlReader.Create(new StringReader(Text(e)), new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Ignore }));
+                    if (e.FileName.EndsWith(".opf")) Assert.Equal("Q&A-converted", xml.Descendants("{http://purl.org/dc/elements/1.1/}title").Single().Value);
+                }
+                Convert(book, BookMakerType.Mobi, "mobi", Path.Combine(TestBook.BinFolder, "cmd.exe"), "Q&A");
             }
         }
 

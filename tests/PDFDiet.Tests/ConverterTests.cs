@@ -1,8 +1,11 @@
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using BitMiracle.LibTiff.Classic;
 using iTextSharp.text.pdf;
 using PDFDiet.Converter;
+using PDFDiet.Source;
 using Xunit;
 
 namespace PDFDiet.Tests
@@ -26,6 +29,62 @@ namespace PDFDiet.Tests
                 string pdf = book.Pdf("book", 2);
                 Assert.Equal(new[] { "book-1.jpg", "book-2.jpg" }, Extract(new iTextSharpConverter(), pdf));
                 using (var image = new Bitmap(book.Path("book-images/book-2.jpg"))) Assert.Equal(new Size(1240, 1754), image.Size);
+            }
+        }
+
+        [Fact]
+        public void ITextSharpMultithreadExtractStopsOnCancel()
+        {
+            using (var book = new TestBook())
+            {
+                // Cancelled at the first progress call: only the pages already under way are written, not the other 15.
+                string pdf = book.Pdf("book", 16);
+                int calls = 0;
+                var converter = new iTextSharpConverter { MultithreadExtraction = true };
+                converter.Progress += (s, e) => Interlocked.Increment(ref calls) == 1;
+                Assert.InRange(Extract(converter, pdf).Length, 0, 7);
+            }
+        }
+
+        [Fact]
+        public void ITextSharpExtractTagsTiffsOfPagesRotated180()
+        {
+            using (var book = new TestBook())
+            {
+                // A Flate gray image and a CCITT G3 image, whose DecodeParms leave K at its default 0, on pages rotated 180.
+                string pdf = book.Path("book.pdf");
+                var doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4.Rotate().Rotate());
+                PdfWriter.GetInstance(doc, new FileStream(pdf, FileMode.Create));
+                doc.Open();
+                doc.Add(iTextSharp.text.Image.GetInstance(8, 8, 1, 8, Enumerable.Repeat((byte)0x80, 64).ToArray()));
+                doc.NewPage();
+                doc.Add(iTextSharp.text.Image.GetInstance(8, 8, false, iTextSharp.text.Element.CCITTG3_1D, 0, new byte[] { 0x9C, 0xE7, 0x39, 0xCE, 0x73 }));
+                doc.Close();
+                Assert.Equal(new[] { "book-1.tif", "book-2.tif" }, Extract(new iTextSharpConverter(), pdf));
+                foreach (var tif in new[] { "book-1.tif", "book-2.tif" })
+                {
+                    using (var t = Tiff.Open(book.Path("book-images/" + tif), "r")) Assert.Equal(Orientation.BOTRIGHT, (Orientation)t.GetField(TiffTag.ORIENTATION)[0].ToInt());
+                }
+            }
+        }
+
+        [Fact]
+        public void PDFTOCReaderReadsBookmarksWithDestinationOrGoToAction()
+        {
+            using (var book = new TestBook())
+            {
+                string pdf = book.Path("toc.pdf");
+                var doc = new iTextSharp.text.Document();
+                var writer = PdfWriter.GetInstance(doc, new FileStream(pdf, FileMode.Create));
+                doc.Open();
+                doc.Add(new iTextSharp.text.Paragraph("One"));
+                new PdfOutline(writer.RootOutline, new PdfDestination(PdfDestination.FIT), "One", true);
+                doc.NewPage();
+                doc.Add(new iTextSharp.text.Paragraph("Two"));
+                new PdfOutline(writer.RootOutline, PdfAction.GotoLocalPage(2, new PdfDestination(PdfDestination.FIT), writer), "Two");
+                doc.Close();
+                var toc = new PDFTOCReader().Parse(pdf);
+                Assert.Equal(new[] { "One:0", "Two:1" }, toc.Child.Select(c => c.Title + ":" + c.Page).ToArray());
             }
         }
 

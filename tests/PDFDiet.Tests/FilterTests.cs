@@ -38,6 +38,30 @@ namespace PDFDiet.Tests
         }
 
         [Fact]
+        public void ZoomFillsTheTargetWithAPageOfItsAspect()
+        {
+            var page = new Bitmap(50, 100);
+            using (var g = Graphics.FromImage(page)) g.Clear(Color.Black);
+            var chain = new FilterChainParam();
+            chain.BookInfo.Pages.Add(new PageInfo());
+            var list = new List<FilterParam> { new FilterParam { Index = 0, Image = page, ChainParam = chain } };
+            new ScaleImage { Param = new ScaleImageParam { Size = new Size(100, 200), Margin = 0 } }.GetImage(list);
+
+            Assert.Equal(new Rectangle(0, 0, 100, 200), Ink(list[0].Image));
+        }
+
+        [Fact]
+        public void UnsharpMaskOfSizeOneKeepsThePage()
+        {
+            var page = new Bitmap(20, 20);
+            using (var g = Graphics.FromImage(page)) g.Clear(Color.Gray);
+            var list = new List<FilterParam> { new FilterParam { Image = page, ChainParam = new FilterChainParam() } };
+            new IplImageFilter(new UnsharpMaskFilter { Param = new UnsharpMaskFilterParam { Size = 1 } }).GetImage(list);
+
+            Assert.Equal(Color.Gray.ToArgb(), list[0].Image.GetPixel(10, 10).ToArgb());
+        }
+
+        [Fact]
         public void ChainCropsMarginsAndScalesToTheDevice()
         {
             var p = TestBook.Profile(BookMakerType.PDF);
@@ -121,6 +145,68 @@ namespace PDFDiet.Tests
                     Assert.Equal(877, image.Height);
                 }
             }
+        }
+
+        /// <summary>A white page with black blocks, solid or (for the corner detector) as dots every 6 px, each a gray 3x3 square with a black cross.</summary>
+        static Bitmap PageWithBlocks(bool dotted, int width, int height, params Rectangle[] blocks)
+        {
+            var page = new Bitmap(width, height);
+            using (var g = Graphics.FromImage(page))
+            {
+                g.Clear(Color.White);
+                foreach (var r in blocks)
+                {
+                    if (!dotted) { g.FillRectangle(Brushes.Black, r); continue; }
+                    for (int y = r.Top; y < r.Bottom; y += 6)
+                        for (int x = r.Left; x < r.Right; x += 6)
+                        {   // the cross's centre is the one FAST corner of a dot
+                            g.FillRectangle(Brushes.Gray, x, y, 3, 3);
+                            g.FillRectangle(Brushes.Black, x, y + 1, 3, 1);
+                            g.FillRectangle(Brushes.Black, x + 1, y, 1, 3);
+                        }
+                }
+            }
+            return page;
+        }
+
+        [Fact]
+        public void FastKeyPointsInTheBottomRightCellAreKept()
+        {
+            var info = FastDietCompress.CompressRectImage(true, PageWithBlocks(true, 400, 300, new Rectangle(360, 250, 20, 20)), new AreaCheckFilterParam());
+
+            Assert.NotEmpty(info.KeyPoint);
+            Assert.All(info.KeyPoint, k => Assert.True(new Rectangle(355, 245, 30, 30).Contains((int)k.Pt.X, (int)k.Pt.Y), k.Pt.X + "," + k.Pt.Y));
+        }
+
+        [Theory]
+        [InlineData(CompressDirection.CompressXY)]
+        [InlineData(CompressDirection.CompressYX)]
+        public void FastNestedAreasStayInsideTheirParent(CompressDirection direction)
+        {
+            var page = PageWithBlocks(true, 400, 400, new Rectangle(60, 60, 20, 20), new Rectangle(310, 310, 20, 20));
+            var root = FastDietCompress.CompressRectImage(false, page, new AreaCheckFilterParam { Direction = direction }).RootRect;
+
+            Assert.Equal(2, root.Child.Count);
+            Assert.All(root.Child, c => Assert.All(c.Child, n => Assert.True(c.ActualBounds.Contains(n.ActualBounds), c + " / " + n)));
+        }
+
+        [Theory]
+        [InlineData(CompressDirection.CompressXY, "2,2")]
+        [InlineData(CompressDirection.CompressYX, "2,1,1")]
+        public void FitEllipseSplitsEachAreaByItsOwnRectangles(CompressDirection direction, string childCounts)
+        {
+            // Top: one block at the right, one a little lower at the left; then one at the right; then one at the left.
+            var page = PageWithBlocks(false, 400, 400, new Rectangle(240, 30, 100, 60), new Rectangle(40, 40, 100, 50), new Rectangle(240, 150, 100, 60), new Rectangle(40, 260, 100, 60));
+            var root = FitEllipseCompress.CompressRectImage(page, new AreaCheckFilterParam { Direction = direction }).RootRect;
+
+            Assert.Equal(childCounts, string.Join(",", root.Child.ConvertAll(c => c.Child.Count)));
+        }
+
+        [Fact]
+        public void FitEllipseKeepsALoneContentRectangle()
+        {
+            var rect = Assert.Single(FitEllipseCompress.GetRects(PageWithBlocks(false, 400, 300, new Rectangle(100, 80, 120, 60))));
+            Assert.True(rect.Contains(new Rectangle(100, 80, 120, 60)), rect.ToString());
         }
     }
 }

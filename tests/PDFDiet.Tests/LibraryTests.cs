@@ -1,9 +1,16 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Linq;
+using System.Windows;
 using PDFDiet;
 using PDFDiet.Sink;
+using PDFDiet.Source;
 using PDFDietLibrary.Properties;
 using PDFDietProcess.classes;
 using Xunit;
+using XmlMaker;
 
 namespace PDFDiet.Tests
 {
@@ -79,6 +86,75 @@ namespace PDFDiet.Tests
         {
             Assert.Contains("7", string.Format(Resources.TOCTitle_Section, 7));
             Assert.False(string.IsNullOrEmpty(Resources.Status_Finished));
+        }
+    }
+
+    public class ImagingTests
+    {
+        [Fact]
+        public void ConversionIntoAMissingFolderReportsFailure()
+        {
+            using (var book = new TestBook())
+            {
+                string png = book.Path("p.png"), missing = book.Path("none/p");
+                using (var page = TestBook.Page(1, 62, 88)) page.Save(png, ImageFormat.Png);
+                Assert.False(Imaging.ImageToTIF(png, missing + ".tif"));
+                Assert.False(Imaging.ImageToPNG(png, missing + ".png"));
+                Assert.False(Imaging.ImageToJP2(png, missing + ".jp2"));
+            }
+        }
+
+        [Fact]
+        public void SameTypeAsAnIndexedImageIsGray()
+        {
+            using (var src = new Bitmap(8, 8, PixelFormat.Format8bppIndexed))
+            using (var page = TestBook.Page(1, 62, 88))
+            {
+                Assert.Equal(1, OpenCVImaging.GetSameTypeImage(src, page).NChannels);
+            }
+        }
+    }
+
+    public class FolderSourceTests
+    {
+        [Fact]
+        public void FolderPageKeepsItsResolution()
+        {
+            using (var book = new TestBook())
+            {
+                var source = new FolderSource { Source = book.ImageFolder("scan", 1) };
+                source.Open();
+                var page = source.GetImage(0);
+                page.Image.Dispose();
+                Assert.Equal(150f, page.HorizonalResolution);
+            }
+        }
+    }
+
+    public class ParagraphTests
+    {
+        [Fact]
+        public void ParagraphWithoutWordsScales()
+        {
+            var p = new XmlMaker.Paragraph();
+            p.Scale(2);
+            Assert.Equal(new Rect(), p.Bounds);
+        }
+
+        [Fact]
+        public void VerticalLineStartingAtTheTopIsABreak()
+        {
+            var wrapped = new XmlMaker.Paragraph { Lines = new List<Line> { Column(200, 0), Column(170, 0) } };
+            var continued = new XmlMaker.Paragraph { Lines = new List<Line> { Column(200, 0), Column(200, 60) } };
+            wrapped.SetEnterWord();
+            continued.SetEnterWord();
+            Assert.True(wrapped.Lines[0].Words.Last().IsEnter);
+            Assert.False(continued.Lines[0].Words.Last().IsEnter);
+        }
+
+        static Line Column(double x, double top)
+        {
+            return new Line { Words = Enumerable.Range(0, 3).Select(i => new Word("W", new Rect(x, top + i * 20, 18, 18))).ToList() };
         }
     }
 }

@@ -51,6 +51,30 @@ namespace PDFDiet.Tests
         }
 
         [Fact]
+        public void PageErrorDuringCompressLeavesStatusError()
+        {
+            using (var book = new TestBook())
+            {
+                string folder = book.ImageFolder("scan", 2);
+                var profile = TestBook.Profile(BookMakerType.Zip);
+                profile.OutputAnalyzeData = true;
+                var first = new MainProcess { Parameter = profile, Files = new[] { folder } };
+                first.Setup(book.Folder);
+                first.Run();
+                // the book gains a page, so the kept 2-page analysis has no entry for page 3
+                using (var page = TestBook.Page(3)) TestBook.SaveJpeg(page, Path.Combine(folder, "p003.jpg"));
+                var compressor = new PDFDietEasy.classes.Compressor { Parameter = profile, Source = PDFDiet.Source.SourceFactory.GetSource(folder), Filter = PDFDiet.Filter.FilterFactory.GetInstance(profile) };
+                compressor.Sink = PDFDiet.Sink.SinkFactory.GetSink(BookMakerType.Zip, profile);
+                compressor.Sink.Destination = book.Path("scan-converted.zip");
+                compressor.Sink.TemporaryFolder = book.Path("sink");
+                compressor.Open();
+                compressor.Start();
+
+                Assert.Equal(ConvertStatus.Error, compressor.Status);
+            }
+        }
+
+        [Fact]
         public void ExePrintsProgressAndCompletionLineWithPath()
         {
             using (var book = new TestBook())

@@ -184,9 +184,11 @@ namespace PDFDiet
             //1、先锁定图形，并且通过Scan0将图形信息刻入到字节码中
             System.Drawing.Imaging.BitmapData srcData = srcImage.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
             IntPtr srcDataStart = srcData.Scan0;
-            int size = srcData.Stride * rect.Height;
+            int rowSize = rect.Width * 3;
+            int size = rowSize * rect.Height;
             byte[] byteArray = new byte[size];
-            Marshal.Copy(srcDataStart, byteArray, 0, size);
+            for (int y = 0; y < rect.Height; y++)
+                Marshal.Copy(srcDataStart + y * srcData.Stride, byteArray, y * rowSize, rowSize);
             srcImage.UnlockBits(srcData);
 
 
@@ -195,8 +197,8 @@ namespace PDFDiet
             Rectangle dstLockRect = new Rectangle(0, 0, rect.Width, rect.Height);
             System.Drawing.Imaging.BitmapData dstData = dstBitMap.LockBits(dstLockRect, System.Drawing.Imaging.ImageLockMode.WriteOnly, dstBitMap.PixelFormat);
             IntPtr dstDataStart = dstData.Scan0;
-            int dstSize = dstData.Stride * rect.Height;
-            Marshal.Copy(byteArray, 0, dstDataStart, dstSize);
+            for (int y = 0; y < rect.Height; y++)
+                Marshal.Copy(byteArray, y * rowSize, dstDataStart + y * dstData.Stride, rowSize);
             dstBitMap.UnlockBits(dstData);
 
             return dstBitMap; //只取原图的镜像
@@ -237,6 +239,8 @@ namespace PDFDiet
                 using (Bitmap bitmap = (Bitmap)System.Drawing.Image.FromStream(fs))
                 {
                     dstBitmap = new Bitmap(bitmap);
+                    if (bitmap.HorizontalResolution > 0 && bitmap.VerticalResolution > 0)
+                        dstBitmap.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
                 }
             }
 
@@ -274,15 +278,17 @@ namespace PDFDiet
                     FREE_IMAGE_FORMAT format = FREE_IMAGE_FORMAT.FIF_TIFF;
 
                     FIBITMAP dib = FreeImageAPI.FreeImage.CreateFromBitmap(srcImg);
+                    FIBITMAP srcDib = dib;
                     dib = FreeImageAPI.FreeImage.ConvertTo4Bits(dib);
+                    FreeImageAPI.FreeImage.Unload(srcDib);
                     /// 可选PACKBITS、DEFLATE、LZW、NONE
 
-                    FreeImageAPI.FreeImage.Save(format, dib, dstfilename, FREE_IMAGE_SAVE_FLAGS.TIFF_DEFLATE);//注意此种压缩格式导致mac读不了
+                    bool saved = FreeImageAPI.FreeImage.Save(format, dib, dstfilename, FREE_IMAGE_SAVE_FLAGS.TIFF_DEFLATE);//注意此种压缩格式导致mac读不了
 
                     FreeImageAPI.FreeImage.Unload(dib);
                     dib.SetNull();
 
-                    return true;
+                    return saved;
                 }
             }
             catch (Exception ex)
@@ -306,13 +312,15 @@ namespace PDFDiet
                     FREE_IMAGE_FORMAT format = FREE_IMAGE_FORMAT.FIF_PNG;
 
                     FIBITMAP dib = FreeImageAPI.FreeImage.CreateFromBitmap(srcImg);
+                    FIBITMAP srcDib = dib;
                     dib = FreeImageAPI.FreeImage.ConvertTo4Bits(dib);
-                    FreeImageAPI.FreeImage.Save(format, dib, dstfilename, FREE_IMAGE_SAVE_FLAGS.PNG_Z_BEST_COMPRESSION);
+                    FreeImageAPI.FreeImage.Unload(srcDib);
+                    bool saved = FreeImageAPI.FreeImage.Save(format, dib, dstfilename, FREE_IMAGE_SAVE_FLAGS.PNG_Z_BEST_COMPRESSION);
 
                     FreeImageAPI.FreeImage.Unload(dib);
                     dib.SetNull();
 
-                    return true;
+                    return saved;
                 }
             }
             catch (Exception ex)
@@ -336,13 +344,15 @@ namespace PDFDiet
                     FREE_IMAGE_FORMAT format = FREE_IMAGE_FORMAT.FIF_JP2;
 
                     FIBITMAP dib = FreeImageAPI.FreeImage.CreateFromBitmap(srcImg);
+                    FIBITMAP srcDib = dib;
                     dib = FreeImageAPI.FreeImage.ConvertTo8Bits(dib);
-                    FreeImageAPI.FreeImage.Save(format, dib, dstfilename, (FREE_IMAGE_SAVE_FLAGS)7);
+                    FreeImageAPI.FreeImage.Unload(srcDib);
+                    bool saved = FreeImageAPI.FreeImage.Save(format, dib, dstfilename, (FREE_IMAGE_SAVE_FLAGS)7);
 
                     FreeImageAPI.FreeImage.Unload(dib);
                     dib.SetNull();
 
-                    return true;
+                    return saved;
                 }
             }
             catch (Exception ex)

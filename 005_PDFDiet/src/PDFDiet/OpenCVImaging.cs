@@ -28,9 +28,11 @@ namespace PDFDiet
             OpenCvSharp.IplImage grayImage = new IplImage(new CvSize(image.Width, image.Height), BitDepth.U8, 1);
 
             Cv.CvtColor(imageIpl, grayImage, ColorConversion.BgraToGray);
+            imageIpl.Dispose();
 
             //质量问题，16值，默认太大了
             int rst = Cv.SaveImage(filename, grayImage, new int[] { (int)ImageEncodingParam.PngCompression, 8, 0 });
+            grayImage.Dispose();
             if (rst != 1)
             {
                 return false;
@@ -66,7 +68,7 @@ namespace PDFDiet
                 pImg.Dispose();
                 return rImg;
             }
-            if (bitmap.PixelFormat == PixelFormat.Format8bppIndexed)
+            if (bitmap.PixelFormat == PixelFormat.Format8bppIndexed || bitmap.PixelFormat == PixelFormat.Format1bppIndexed)
             {
                 //Bitmap不能识别FromBitmap中的imagedata参数
                 rImg = IplImage.FromBitmap(bitmap);
@@ -99,6 +101,10 @@ namespace PDFDiet
                 Cv.CvtColor(ipl1, rImage, ColorConversion.BgrToGray);
                 return rImage;
             }
+            if (ipl1.ElemType == MatrixType.U8C1)//Gray 8
+            {
+                return ipl1;
+            }
 
             rImage = new IplImage(ipl1.Size, BitDepth.U8, 1);
             Cv.CvtColor(ipl1, rImage, ColorConversion.BgrToGray);
@@ -126,6 +132,9 @@ namespace PDFDiet
         {
             if (srcImage.PixelFormat != dstImage.PixelFormat)
             {
+                //索引格式无法用Graphics绘制，返回与其ToIplImage相同的单通道灰度图像
+                if ((srcImage.PixelFormat & PixelFormat.Indexed) != 0)
+                    return GetGrayScaleImage(dstImage);
                 Bitmap tempImage = new Bitmap(dstImage.Width, dstImage.Height, srcImage.PixelFormat);
                 Graphics g = Graphics.FromImage(tempImage);
                 g.DrawImage(dstImage, 0, 0);
@@ -172,6 +181,10 @@ namespace PDFDiet
                 drawY = (srcImage.Height - h) / 2;
             }
 
+
+            //索引格式无法用Graphics绘制，直接切出
+            if ((srcImage.PixelFormat & PixelFormat.Indexed) != 0)
+                return srcImage.Clone(new Rectangle(drawX, drawY, w, h), srcImage.PixelFormat);
 
             //绘制截图图像
             dstImgae = new Bitmap(w, h, srcImage.PixelFormat);

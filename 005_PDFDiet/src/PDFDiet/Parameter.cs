@@ -437,7 +437,7 @@ namespace PDFDiet
             int index = 0;
             foreach(var l in DocReaders)
             {
-                if (l == null) continue;
+                if (l == null) { index++; continue; }
 
                 if(DocReaderName.Equals(l.Name)) return index;
 

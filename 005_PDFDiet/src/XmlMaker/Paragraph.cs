@@ -261,9 +261,9 @@ namespace XmlMaker
         /// </summary>
         public void SetBounds()
         {
-            if (IsArea == true)
+            if (IsArea == true || Words.Count == 0)
             {
-                // 領域型の場合は変更しない
+                // 領域型または単語がない場合は変更しない
                 return;
             }
             if (Words.Count == 1)
@@ -308,7 +308,7 @@ namespace XmlMaker
                         }
                         else if (l1.Direction == LineDirection.Vertical)
                         {
-                            last1.IsEnter = last1.Bounds.Top < first2.Bounds.Top;
+                            last1.IsEnter = last1.Bounds.Bottom > first2.Bounds.Top;
                         }
                     }
                 }

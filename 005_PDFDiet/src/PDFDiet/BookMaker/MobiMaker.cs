@@ -266,7 +266,7 @@ namespace PDFDiet.BookMaker
         private string GetTocText()
         {
             var text = toc;
-            text = text.Replace("%TITLE%", this.Title);
+            text = text.Replace("%TITLE%", System.Net.WebUtility.HtmlEncode(this.Title));
             text = text.Replace("%TOCTITLE%", PDFDietLibrary.Properties.Resources.MobiMakerTOCTitle);
             return text;
         }
@@ -279,8 +279,8 @@ namespace PDFDiet.BookMaker
         private string GetContentText(string srcfile)
         {
             var text = content;
-            text = text.Replace("%TITLE%", this.Title);
-            text = text.Replace("%IMAGEPATH%", srcfile);
+            text = text.Replace("%TITLE%", System.Net.WebUtility.HtmlEncode(this.Title));
+            text = text.Replace("%IMAGEPATH%", System.Net.WebUtility.HtmlEncode(srcfile));
 
             return text;
         }
@@ -295,13 +295,13 @@ namespace PDFDiet.BookMaker
         {
             var text = metadata;
 
-            text = text.Replace("%TITLE%", this.Title);
-            text = text.Replace("%CREATOR%", this.Author);
+            text = text.Replace("%TITLE%", System.Net.WebUtility.HtmlEncode(this.Title));
+            text = text.Replace("%CREATOR%", System.Net.WebUtility.HtmlEncode(this.Author));
             text = text.Replace("%DATE%", DateTime.Now.ToString());
             text = text.Replace("%LANGUAGE%", "en");
-            text = text.Replace("%COVER%", SourceFiles[0]);
-            text = text.Replace("%STARTPAGE%", ContentFiles[0]);
-            text = text.Replace("%STYLESHEETPATH%", Path.Combine(tempfolder, StylesheetFilename));
+            text = text.Replace("%COVER%", System.Net.WebUtility.HtmlEncode(SourceFiles[0]));
+            text = text.Replace("%STARTPAGE%", System.Net.WebUtility.HtmlEncode(ContentFiles[0]));
+            text = text.Replace("%STYLESHEETPATH%", System.Net.WebUtility.HtmlEncode(Path.Combine(tempfolder, StylesheetFilename)));
             text = text.Replace("%PAGEDIRECTION%", Param.PageProgressionDirection.ToString().ToLower());
 
             StringBuilder list = new StringBuilder();
@@ -313,9 +313,9 @@ namespace PDFDiet.BookMaker
                 var dest = ContentFiles[n];
 
                 c++;
-                list.Append(string.Format("\t\t<item id=\"id{0}\" href=\"{1}\"/>\n", c, src));
+                list.Append(string.Format("\t\t<item id=\"id{0}\" href=\"{1}\"/>\n", c, System.Net.WebUtility.HtmlEncode(src)));
                 c++;
-                list.Append(string.Format("\t\t<item id=\"id{0}\" href=\"{1}\" media-type=\"application/xhtml+xml\"/>\n", c, dest));
+                list.Append(string.Format("\t\t<item id=\"id{0}\" href=\"{1}\" media-type=\"application/xhtml+xml\"/>\n", c, System.Net.WebUtility.HtmlEncode(dest)));
             }
 
             text = text.Replace("%ITEMS%", list.ToString());

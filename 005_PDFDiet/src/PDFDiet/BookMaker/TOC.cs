@@ -102,7 +102,7 @@ namespace PDFDiet.BookMaker
 
                 sb.AppendLine(string.Format("\t<navPoint id=\"navPoint-{0}\" playOrder=\"{1}\">", Page.ToString(), Index + 1));
                 sb.AppendLine("\t\t<navLabel>");
-                sb.AppendLine(string.Format("\t\t\t<text>{0}</text>", Title));
+                sb.AppendLine(string.Format("\t\t\t<text>{0}</text>", System.Net.WebUtility.HtmlEncode(Title)));
                 sb.AppendLine(string.Format("\t\t</navLabel>"));
                 sb.AppendLine(string.Format("\t\t<content src=\"{0}\"/>", System.IO.Path.Combine(contentFolder, Path.GetFileName(contentfiles[pagenum]))));
             }
@@ -112,7 +112,7 @@ namespace PDFDiet.BookMaker
                 sb.Append(t.ToNavPoint(contentfiles, contentFolder));
             }
 
-            sb.AppendLine("\t</navPoint>");
+            if (Parent == null || pagenum < contentfiles.Length) sb.AppendLine("\t</navPoint>");
 
             return sb.ToString();
         }
@@ -172,6 +172,7 @@ namespace PDFDiet.BookMaker
             //前の項目のテキスト要素扱いにします
             if (!m.Success)
             {
+                if (Child.Count == 0) return this;
                 TOC preEntry=Child[Child.Count - 1];
                 preEntry.Text = (preEntry.Text == null || "".Equals(preEntry.Text) ? "\n<br/>" : preEntry.Text) + line + "<br/>\n";
                 return this;

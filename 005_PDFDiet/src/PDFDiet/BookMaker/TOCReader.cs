@@ -66,11 +66,11 @@ namespace PDFDiet.BookMaker
 
                 if (line != null && line.StartsWith("InfoBegin"))
                 {
-                    ret = ReadMetaTOCString(File.OpenText(filename).ReadToEnd(), pagesize);
+                    ret = ReadMetaTOCString(File.ReadAllText(filename), pagesize);
                 }
                 else
                 {
-                    ret = ReadTOCString(File.OpenText(filename).ReadToEnd(), pagesize);
+                    ret = ReadTOCString(File.ReadAllText(filename), pagesize);
                 }
             }
             return ret;

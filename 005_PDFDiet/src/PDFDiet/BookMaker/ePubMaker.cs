@@ -267,10 +267,10 @@ namespace PDFDiet.BookMaker
 
                 //------------------------
                 // EPUB化
-                Make(tempfolder, Path.GetFileName(OutputPath));
+                bool made = Make(tempfolder, Path.GetFileName(OutputPath));
 
                 //イベント発行
-                if (Finished != null)
+                if (made && Finished != null)
                 {
                     Finished(this, EventArgs.Empty);
                 }
@@ -301,7 +301,7 @@ namespace PDFDiet.BookMaker
         private string GetContentText(string srcfile)
         {
             string text = content;
-            text = text.Replace(@"%TITLE%", Title);
+            text = text.Replace(@"%TITLE%", System.Net.WebUtility.HtmlEncode(Title));
             text = text.Replace(@"%IMAGEPATH%", "images/" + Path.GetFileName(srcfile));
 
             System.Drawing.Image img = new System.Drawing.Bitmap(srcfile);
@@ -323,8 +323,8 @@ namespace PDFDiet.BookMaker
         private string GetMetaText(string tempfolder, bool enableTOC,string uid)
         {
             string text = metadata;
-            text = text.Replace(@"%TITLE%", (@"".Equals(Title))?"Unknown":Title);
-            text = text.Replace(@"%AUTHOR%", (@"".Equals(Author))?"Unknown":Author);
+            text = text.Replace(@"%TITLE%", (@"".Equals(Title))?"Unknown":System.Net.WebUtility.HtmlEncode(Title));
+            text = text.Replace(@"%AUTHOR%", (@"".Equals(Author))?"Unknown":System.Net.WebUtility.HtmlEncode(Author));
             text = text.Replace(@"%DATE%", DateTime.Now.ToString());
             text = text.Replace(@"%LANGUAGE%",@"ja");
             text = text.Replace(@"%ID%",uid);
@@ -367,10 +367,11 @@ namespace PDFDiet.BookMaker
         /// <returns>記述</returns>
         private string GetTOCText(TOC toc,string uid)
         {
+            if (toc == null) toc = new TOC();
             string text = this.tocDefine;
-            text = text.Replace(@"%TITLE%", (@"".Equals(Title)) ? "Unknown" : Title);
+            text = text.Replace(@"%TITLE%", (@"".Equals(Title)) ? "Unknown" : System.Net.WebUtility.HtmlEncode(Title));
             
-            text = text.Replace(@"%AUTHOR%", (@"".Equals(Author)) ? "Unknown" : Author);
+            text = text.Replace(@"%AUTHOR%", (@"".Equals(Author)) ? "Unknown" : System.Net.WebUtility.HtmlEncode(Author));
             text = text.Replace(@"%DATE%", (DateTime.Now.ToString()));
             text = text.Replace(@"%LANGUAGE%", @"ja");
             text = text.Replace(@"%ID%", uid);
@@ -395,7 +396,7 @@ namespace PDFDiet.BookMaker
         private string GetTOCxhtmlText(TOC toc)
         {
             string text = this.toc;
-            text = text.Replace(@"%TITLE%", (@"".Equals(Title)) ? "Unknown" : Title);
+            text = text.Replace(@"%TITLE%", (@"".Equals(Title)) ? "Unknown" : System.Net.WebUtility.HtmlEncode(Title));
             text = text.Replace(@"%TOCTITLE%", PDFDietLibrary.Properties.Resources.ePubMakerTOCTitle);
 
             text = text.Replace(@"%ITEMS%", toc.ToTOCXHTML(ContentFiles,""));
@@ -407,7 +408,7 @@ namespace PDFDiet.BookMaker
         /// </summary>
         /// <param name="tempfolder">テンポラリフォルダ</param>
         /// <param name="outputfile">出力ファイル</param>
-        private void Make(string tempfolder, string outputfile)
+        private bool Make(string tempfolder, string outputfile)
         {
             // コンテンツファイル一覧取得
             string[] contents = Directory.GetFiles(tempfolder, @"*" + ContentExtention);
@@ -442,12 +443,13 @@ namespace PDFDiet.BookMaker
                         e.Text = PDFDietLibrary.Properties.Resources.ePubMakerProgressEventArgsText;
                         if (Progress(this, e))
                         {
-                            break;
+                            return false;
                         }
                     }
                 }
                 zf.Save(OutputPath);
             }
+            return true;
         }
     }
 }

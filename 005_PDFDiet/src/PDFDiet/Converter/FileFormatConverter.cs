@@ -189,7 +189,7 @@ namespace PDFDiet.Converter
             }
             catch
             {
-                return false;
+                throw;
             }
             finally
             {

@@ -20,6 +20,7 @@ namespace PDFDiet.Converter
         public int Height = -1;
         public int Bpp = -1;
         public bool ImageMask = false;
+        public string ColorSpace = "";
         
         public PDFSourceImageType Type;
         public Bitmap Image;
@@ -39,6 +40,7 @@ namespace PDFDiet.Converter
                     case 1:
                         return PixelFormat.Format1bppIndexed; //1-bit-per-pixel grayscale - black and white;    
                     case 8:
+                        if (ColorSpace != "/DeviceGray" && ColorSpace != "/CalGray" && ColorSpace != "/Indexed") return PixelFormat.Format24bppRgb; //8 bits per colour component
                         return PixelFormat.Format8bppIndexed; //8-bits-per-pixel grayscale - 256 colors
                     default:
                         return PixelFormat.Format24bppRgb;
@@ -48,7 +50,7 @@ namespace PDFDiet.Converter
 
 
         /// <summary>
-        /// Gets filter, width, height, bpp and image mask for given ImgObj of pdf
+        /// Gets filter, width, height, bpp, color space and image mask for given ImgObj of pdf
         /// </summary>
         /// <param name="pdfstream"></param>
         /// <returns></returns>
@@ -69,6 +71,9 @@ namespace PDFDiet.Converter
 
             obj = pdfstream.Get(PdfName.Bitspercomponent);
             if (obj != null) { param.Bpp = Int32.Parse(obj.ToString()); }
+
+            obj = PdfReader.GetPdfObject(pdfstream.Get(PdfName.Colorspace));
+            if (obj != null) { param.ColorSpace = (obj.IsArray() ? ((PdfArray)obj).ArrayList[0] : obj).ToString(); }
 
             obj = pdfstream.Get(PdfName.Imagemask);
             if (obj != null) { param.ImageMask = Boolean.Parse(obj.ToString()); }

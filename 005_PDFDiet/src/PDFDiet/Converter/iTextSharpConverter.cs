@@ -186,7 +186,7 @@ namespace PDFDiet.Converter
                 if (MultithreadExtraction)
                 {
                     //並列処理で抽出（メモリの使用率が上昇する可能性あり）
-                    Parallel.For(1, numberOfPages + 1, (pageNumber) =>
+                    Parallel.For(1, numberOfPages + 1, (pageNumber, loopState) =>
                     {
                         if (Progress != null)
                         {
@@ -194,10 +194,10 @@ namespace PDFDiet.Converter
                             e.Title = PDFDietLibrary.Properties.Resources.iTextSharpConverterProgressEventArgsTitle;
                             e.Text = PDFDietLibrary.Properties.Resources.iTextSharpConverterProgressEventArgsText;
                             e.Filename = filename;
-                            if (Progress(this, e)) return; //キャンセル
+                            if (Progress(this, e)) { loopState.Stop(); return; } //キャンセル
                         }
-                        //1ページ抽出
-                        ExtractPage(reader, filename, outputPath, pageNumber, numberOfPages);
+                        //1ページ抽出（PdfReaderはスレッドセーフでないのでロックを掛ける）
+                        lock (reader) ExtractPage(reader, filename, outputPath, pageNumber, numberOfPages);
                         lock (syncObject) //コアの数だけスレッドが並行するのでロックを掛ける
                         {
                             totalCount++;
@@ -518,7 +518,7 @@ namespace PDFDiet.Converter
                 case "/CCITTFaxDecode":
 
                     var decodeParms = (PdfDictionary)((PdfDictionary)newPdfStream).Get(PdfName.Decodeparms);
-                    var k = int.Parse(decodeParms.Get(PdfName.K).ToString());//いる
+                    var k = int.Parse((decodeParms?.Get(PdfName.K) ?? new PdfNumber(0)).ToString());//いる
 
                     return SaveCCITTDecode(filename, bytes, imageParam.Width, imageParam.Height, imageParam.Bpp, k, is180Rotate);
 
@@ -588,7 +588,7 @@ namespace PDFDiet.Converter
                     imageParam.Type = PDFSourceImageType.CCITTFaxDecode;
 
                     var decodeParms = (PdfDictionary)((PdfDictionary)newPdfStream).Get(PdfName.Decodeparms);
-                    var k = int.Parse(decodeParms.Get(PdfName.K).ToString());//いる
+                    var k = int.Parse((decodeParms?.Get(PdfName.K) ?? new PdfNumber(0)).ToString());//いる
                     saveFormat = ImageFormat.Tiff;
 
                     imageParam.Image = GetCCITTDecode(bytes, imageParam.Width, imageParam.Height, imageParam.Bpp, k);
@@ -716,7 +716,7 @@ namespace PDFDiet.Converter
             tif.SetField(TiffTag.SAMPLESPERPIXEL, 1);
             if (is180Rotate == true)
             {
-                tif.SetField(TiffTag.ORIENTATION, BitMiracle.LibTiff.Classic.Orientation.RIGHTBOT);
+                tif.SetField(TiffTag.ORIENTATION, BitMiracle.LibTiff.Classic.Orientation.BOTRIGHT);
             }
             tif.WriteRawStrip(0, bytes, bytes.Length);
             tif.Flush();
@@ -770,7 +770,7 @@ namespace PDFDiet.Converter
             tif.SetField(TiffTag.SAMPLESPERPIXEL, 1);
             if (is180Rotate == true)
             {
-                tif.SetField(TiffTag.ORIENTATION, BitMiracle.LibTiff.Classic.Orientation.RIGHTBOT);
+                tif.SetField(TiffTag.ORIENTATION, BitMiracle.LibTiff.Classic.Orientation.BOTRIGHT);
             }
             tif.WriteRawStrip(0, bytes, bytes.Length);
             tif.Flush();
@@ -820,7 +820,7 @@ namespace PDFDiet.Converter
             tif.SetField(TiffTag.SAMPLESPERPIXEL, 1);
             if (is180Rotate == true)
             {
-                tif.SetField(TiffTag.ORIENTATION, BitMiracle.LibTiff.Classic.Orientation.RIGHTBOT);
+                tif.SetField(TiffTag.ORIENTATION, BitMiracle.LibTiff.Classic.Orientation.BOTRIGHT);
             }
             tif.WriteRawStrip(0, bytes, bytes.Length);
             tif.Flush();

@@ -104,6 +104,7 @@ namespace PDFDiet.Filter
                             Pen p = new Pen(Color.Black);
                             g.DrawLine(p, 0, 0, dstImage.Width, 0);
                             g.DrawLine(p, 0, dstImage.Height-1, dstImage.Width, dstImage.Height-1);
+                            p.Dispose();
                         }
 
                         srcImageParam.Image = dstImage;

@@ -232,7 +232,9 @@ namespace PDFDiet.Filter
 
                 srcImage = clone.ToBitmap();
                 destImage = FastDiet(srcImage, keypoints);
+                srcImage.Dispose();
             }
+            srcImageIpl.Dispose();
 
             //TEST
             {

@@ -131,6 +131,7 @@ namespace PDFDiet.Filter
 
                     var p = System.Diagnostics.Process.Start(psi);
                     p.StandardInput.BaseStream.Write(srcStream.ToArray(), 0, (int)srcStream.Length);
+                    p.StandardInput.Close();
 
                     srcStream.Dispose();
                     srcStream = null;

@@ -167,8 +167,8 @@ namespace PDFDiet.Filter
                 foreach (var p in keypoints)
                 {
                     var pt = p;
-                    var cx = (pt.Pt.X < reso) ? 0 : (int)Math.Ceiling(pt.Pt.X / reso);
-                    var cy = (pt.Pt.Y < reso) ? 0 : (int)Math.Ceiling(pt.Pt.Y / reso);
+                    var cx = (pt.Pt.X < reso) ? 0 : (int)Math.Floor(pt.Pt.X / reso);
+                    var cy = (pt.Pt.Y < reso) ? 0 : (int)Math.Floor(pt.Pt.Y / reso);
 
                     cy = (cy == y) ? cy - 1 : cy;
 
@@ -367,16 +367,17 @@ namespace PDFDiet.Filter
                         foreach (RectImage child in root.Child)
                         {
                             child.ChildrenIsVertical = true;
-                            CompressY(child, keypoints, param.CompressYCountMax, param.CompressYStep);
+                            CompressY(child, keypoints, child.ActualBounds.Top, child.ActualBounds.Bottom, child.ActualBounds.Left, child.ActualBounds.Right, param.CompressYCountMax, param.CompressYStep);
                         }
                         break;
                     case CompressDirection.CompressYX:
                         root.ChildrenIsVertical = true;
                         CompressY(root, keypoints, param.CompressYCountMax, param.CompressYStep);
+                        var pointsx = BucketSort(true, keypoints);
                         foreach (RectImage child in root.Child)
                         {
                             child.ChildrenIsVertical = false;
-                            CompressX(child, BucketSort(true, keypoints), param.CompressXCountMax, param.CompressXStep);
+                            CompressX(child, pointsx, child.ActualBounds.Left, child.ActualBounds.Right, child.ActualBounds.Top, child.ActualBounds.Bottom, param.CompressXCountMax, param.CompressXStep);
                         }
                         break;
                     default:

@@ -34,7 +34,7 @@ namespace PDFDiet.Filter
                         continue;
                     }
                     Bitmap src = srcImage.Image;
-                    ChainParameter cp = srcImage.ChainParam;
+                    FilterChainParam cp = srcImage.ChainParam;
                     int width = src.Width;
                     int height = src.Height;
 
@@ -61,6 +61,8 @@ namespace PDFDiet.Filter
                         g.DrawEllipse(p1, r);
                         g.ResetTransform();
                     }
+                    p1.Dispose();
+                    g.Dispose();
                     srcImage.Image = dst;
 
                 }

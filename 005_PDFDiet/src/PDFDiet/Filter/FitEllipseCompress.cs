@@ -101,7 +101,7 @@ namespace PDFDiet.Filter
                 {
                     rects.RemoveAt(rects.Count - 1);
                 }
-                if (rects.Count > 1)
+                if (rects.Count > 0)
                 {
                     var r2 = rects.OrderBy(r => r.Y);
                     return r2.ToArray();
@@ -312,23 +312,23 @@ namespace PDFDiet.Filter
                         {
                             root.ChildrenIsVertical = false;
                             var rects2 = rects.OrderBy(r => r.X);
-                            CompressX(root, rects, param.CompressXCountMax);
+                            CompressX(root, rects2.ToArray(), param.CompressXCountMax);
                             foreach (var child in root.Child)
                             {
                                 child.ChildrenIsVertical = true;
-                                CompressY(child, rects, param.CompressYCountMax);
+                                CompressY(child, rects.Where(r => child.ActualBounds.Contains(r)).ToArray(), param.CompressYCountMax);
                             }
                         }
                         break;
                     case CompressDirection.CompressYX:
                         {
                             root.ChildrenIsVertical = true;
-                            var rects2 = rects.OrderBy(r => r.X);
+                            var rects2 = rects.OrderBy(r => r.X).ToArray();
                             CompressY(root, rects, param.CompressYCountMax);
                             foreach (var child in root.Child)
                             {
                                 child.ChildrenIsVertical = false;
-                                CompressX(child, rects, param.CompressXCountMax);
+                                CompressX(child, rects2, child.ActualBounds.Top, child.ActualBounds.Bottom, param.CompressXCountMax);
                             }
                         }
                         break;

@@ -154,6 +154,7 @@ namespace PDFDiet.Filter
             var LUT = new CvMat(1, 256, MatrixType.U8C1, lut);
 
             Cv.LUT(srcImage, dstImage, LUT);
+            LUT.Dispose();
         }
     }
 }

@@ -149,7 +149,7 @@ namespace PDFDiet.Filter
                                 ss.Add(degree);
                             }
                         }
-                        var value = ss.Average();
+                        var value = ss.Count > 0 ? ss.Average() : chainParam.TiltAveDegree;
                         chainParam.TiltAveDegree = value;
                     }
                 }

@@ -30,6 +30,7 @@ namespace PDFDiet.Filter
         public object Clone()
         {
             NombreRemoveFilterParam param = new NombreRemoveFilterParam();
+            param.Enable = Enable;
 
             return param;
         }

@@ -95,7 +95,7 @@ namespace PDFDiet.Filter
                     lastRect = rect;
                 }
             }
-            size /= lines.Length;
+            size /= Math.Max(lines.Length - 1, 1);
             return size;
         }
         public static void SetTOCPoint(int pageindex, PageInfo pi)

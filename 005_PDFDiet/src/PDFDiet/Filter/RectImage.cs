@@ -178,7 +178,7 @@ namespace PDFDiet.Filter
 			}
 			if (marginRect.Width > 0 && marginRect.Height > 0) {
 				if (marginBackgroundForce) {
-					g.FillRectangle(new SolidBrush(marginBackgroundColor), marginRect);
+					using (var brush = new SolidBrush(marginBackgroundColor)) g.FillRectangle(brush, marginRect);
 				} else {
 					g.DrawImage(srcImage, marginRect, srcRect, GraphicsUnit.Pixel);
 				}

@@ -86,6 +86,8 @@ namespace PDFDiet.Filter
                         else if (this.tmpImage == null && chainparam.IsOneImage == true)
                         {
                             this.tmpImage = srcImage;
+                            this.tmppageinfo = pageinfo;
+                            pageinfo = null;
                             srcImage = new Bitmap(this.tmpImage.Width, this.tmpImage.Height);
                             using (Graphics g = Graphics.FromImage(srcImage))
                             {
@@ -455,8 +457,8 @@ namespace PDFDiet.Filter
                     if (ratioWidth == ratioHeight)
                     {
                         percentage = ratioHeight;
-                        x = borderWidth - (srcWidth * percentage) / 2;
-                        y = borderHeight - (srcHeight * percentage) / 2;
+                        x = (borderWidth - srcWidth * percentage) / 2;
+                        y = (borderHeight - srcHeight * percentage) / 2;
                     }
 
                     // ワイドのほうが比率が小さければワイドのほうを比率にする。

@@ -91,7 +91,7 @@ namespace PDFDiet.Filter
             }
             
              
-            param[cneter] = 1.0f + cneter * k / cneter;
+            param[cneter] = 1.0f + cneter * k / Math.Max(cneter, 1);
 
             CvMat mat = new CvMat(size, size, MatrixType.F32C1, param.ToArray());
 

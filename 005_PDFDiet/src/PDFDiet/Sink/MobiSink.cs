@@ -15,9 +15,9 @@ namespace PDFDiet.Sink
     {
         #region IZipSink メンバ
 
-        public event EventHandler Start;
-        public event ProgressEventHandler Progress;
-        public event EventHandler Finished;
+        public override event EventHandler Start;
+        public override event ProgressEventHandler Progress;
+        public override event EventHandler Finished;
 
         #endregion
 

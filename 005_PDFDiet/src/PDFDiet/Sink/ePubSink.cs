@@ -19,17 +19,17 @@ namespace PDFDiet.Sink
         /// <summary>
         /// ePub生成イベント
         /// </summary>
-        public event EventHandler Start;
+        public override event EventHandler Start;
 
         /// <summary>
         /// 進捗イベント
         /// </summary>
-        public event ProgressEventHandler Progress;
+        public override event ProgressEventHandler Progress;
 
         /// <summary>
         /// 完了イベント
         /// </summary>
-        public event EventHandler Finished;
+        public override event EventHandler Finished;
 
         public ePubSink()
             : base()

@@ -134,7 +134,7 @@ namespace PDFDiet.Source
             sw.Start();
             try
             {
-                if (Files == null || Files.Length < pagenumber)
+                if (Files == null || Files.Length <= pagenumber)
                 {
                     throw new System.ArgumentOutOfRangeException(PDFDietLibrary.Properties.Resources.SourceInvalidPageRange);
                 }
@@ -147,9 +147,13 @@ namespace PDFDiet.Source
                 System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(file);
                 // 複製して復帰
                 System.Drawing.Bitmap bitmap2 = new System.Drawing.Bitmap(bitmap);
+                if (bitmap.HorizontalResolution > 0 && bitmap.VerticalResolution > 0)
+                    bitmap2.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
                 bitmap.Dispose();
                 if( (bitmap2.PixelFormat & (System.Drawing.Imaging.PixelFormat.Indexed)) == (System.Drawing.Imaging.PixelFormat.Indexed)){
+                        System.Drawing.Bitmap indexed = bitmap2;
                         bitmap2= bitmap2.Clone(new System.Drawing.Rectangle(0, 0, bitmap2.Width, bitmap2.Height), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                        indexed.Dispose();
                     }
 
                 if (Filter != null)
@@ -221,7 +225,7 @@ namespace PDFDiet.Source
         /// <returns>ファイル名</returns>
         public override string GetName(int pagenumber)
         {
-            if (Files == null || Files.Length < 1 || Files.Length<pagenumber)
+            if (Files == null || Files.Length < 1 || Files.Length<=pagenumber)
             {
                 new ArgumentOutOfRangeException(PDFDietLibrary.Properties.Resources.PageNotFound + "\n\n" + pagenumber);
                 return "";

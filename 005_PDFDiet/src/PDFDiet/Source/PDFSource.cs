@@ -176,8 +176,10 @@ namespace PDFDiet.Source
 			{
 				{
 					// Needs Open to have run first, because it reads through reader. The result
-					// carries the bitmap, its compression type and its resolutions.
-					PdfImageParam param = iTextSharpConverter.GetImage(pagenumber, reader);
+					// carries the bitmap, its compression type and its resolutions. The reader is
+					// shared by the clones and by Compressor's parallel loops, and is not thread-safe.
+					PdfImageParam param;
+					lock (reader) param = iTextSharpConverter.GetImage(pagenumber, reader);
 
 					Bitmap res = param.Image;
 					// Set on every call, so IsJPEG2k describes the page fetched most recently.

@@ -75,8 +75,9 @@ namespace PDFDiet.Source
                     continue;
                 }
 
-                var arr = dic.Get(PdfName.Dest) as PdfArray;
+                var arr = dic.GetAsArray(PdfName.Dest) ?? dic.GetAsDict(PdfName.A)?.GetAsArray(PdfName.D);
                 int pbNum = 0;
+                if (arr != null)
                 foreach (PdfObject o in arr.ArrayList)
                 {
                     if (o is PRIndirectReference)

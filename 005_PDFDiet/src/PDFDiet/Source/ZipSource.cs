@@ -172,6 +172,7 @@ namespace PDFDiet.Source
                 {
                     MemoryStream stream = new MemoryStream();
                     entry.Extract(stream);
+                    stream.Position = 0;
                     Bitmap result = new Bitmap(stream);
                     stream = null;
                     GC.Collect();
@@ -232,9 +233,9 @@ namespace PDFDiet.Source
         /// <returns>string型</returns>
         public override string GetName(int pagenumber)
         {
-            if (!Enable || MaxPages < pagenumber)
+            if (!Enable || MaxPages <= pagenumber)
             {
-                new System.ArgumentOutOfRangeException(
+                throw new System.ArgumentOutOfRangeException(
                        Resources.PageNotFound + "\n\n" + pagenumber.ToString());
             }
 

@@ -32,10 +32,10 @@ namespace SybeVo.PDF
         {
             try
             {
-                PRIndirectReference r = (PRIndirectReference)dic.Get(PdfName.Contents);
+                PdfObject r = PdfReader.GetPdfObject(dic.Get(PdfName.Contents));
                 if (r == null) { return new double[] { }; }
-                int i = r.Number;
-                PdfStream pstream = (PdfStream)reader.GetPdfObject(i);
+                if (r.IsArray()) { r = PdfReader.GetPdfObject(((PdfArray)r).ArrayList[0]); }
+                PdfStream pstream = (PdfStream)r;
                 if (pstream == null) { return new double[] { }; }
                 byte[] content = PdfReader.GetStreamBytes((PRStream)pstream);
                 if (content == null || content.Length < 1) { return new double[] { }; }

@@ -40,9 +40,9 @@ namespace PDFDietEasy.classes
 		{
 			public uint dwOemId;
 			public uint dwPageSize;
-			public uint lpMinimumApplicationAddress;
-			public uint lpMaximumApplicationAddress;
-			public uint dwActiveProcessorMask;
+			public IntPtr lpMinimumApplicationAddress;
+			public IntPtr lpMaximumApplicationAddress;
+			public UIntPtr dwActiveProcessorMask;
 			public uint dwNumberOfProcessors;
 			public uint dwProcessorType;
 			public uint dwAllocationGranularity;
@@ -392,6 +392,10 @@ namespace PDFDietEasy.classes
 				}
 				this.Status = ConvertStatus.Converting;
 				this.Compress(iSource, filterChainParam);
+				if (this.Status == ConvertStatus.Error)
+				{
+					return;
+				}
 				this.Status = ConvertStatus.InternalCompresstion;
 				// The recompression pass runs for every quality setting except JPEG1Less, over the
 				// sink's temporary folder, before the sink is closed.
@@ -724,6 +728,7 @@ namespace PDFDietEasy.classes
 			// Each call clones the filter chain so parallel units never share filter state; the
 			// ScaleImage found in the clone is the last one in the list.
 			IBitmapFilter bitmapFilter = (IBitmapFilter)((ICloneable)this.Filter).Clone();
+			chainparam = (FilterChainParam)chainparam.Clone();
 			IBitmapFilter bitmapFilter2 = null;
 			foreach (IBitmapFilter item in (bitmapFilter as FilterList).Filters)
 			{
