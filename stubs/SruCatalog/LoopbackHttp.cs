@@ -61,10 +61,11 @@ namespace Stubs
             return sb.ToString();
         }
 
+        /// <summary>Writes the response; each connection answers one request (Mono keeps a proxy's connection open unless Proxy-Connection says close).</summary>
         public static void Write(NetworkStream stream, string status, string contentType, byte[] body)
         {
             string head = "HTTP/1.1 " + status + "\r\nContent-Type: " + contentType
-                + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
+                + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\nProxy-Connection: close\r\n\r\n";
             byte[] h = Encoding.ASCII.GetBytes(head);
             stream.Write(h, 0, h.Length);
             stream.Write(body, 0, body.Length);
