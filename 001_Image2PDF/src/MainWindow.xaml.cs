@@ -180,8 +180,8 @@ namespace Image2PDF
                 return;
             }
 
-            Window obj = sender as Window;
-            Point pt = e.GetPosition(obj);
+            Window window = sender as Window;
+            Point pt = e.GetPosition(window);
             Left += pt.X - startPoint.X;
             Top += pt.Y - startPoint.Y;
         }
@@ -284,16 +284,16 @@ namespace Image2PDF
                     maker.Keywords = "";
                     
                     //出力ファイル名はフォルダ名と同じにしておく
-                    string outputPdflPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(folderPath), System.IO.Path.GetFileName(folderPath) + ".pdf");
+                    string outputPdfPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(folderPath), System.IO.Path.GetFileName(folderPath) + ".pdf");
                     // The PDF is written beside the folder and named after it: C:\scans\BookA
                     // becomes C:\scans\BookA.pdf.
-                    maker.OutputPath = outputPdflPath;
+                    maker.OutputPath = outputPdfPath;
 
                     //PDFファイルのタイトル
                     maker.Title = System.IO.Path.GetFileName(folderPath);
 
                     //アウトラインを分解するファイル
-                    string tocPath = System.IO.Path.ChangeExtension(outputPdflPath, ".txt");
+                    string tocPath = System.IO.Path.ChangeExtension(outputPdfPath, ".txt");
                     
                     //アウトライン情報取得
                     TOC toc = TOCReader.Read(tocPath, source.MaxPages, param);
@@ -428,7 +428,7 @@ namespace Image2PDF
         /// </summary>
         public string[] GetFolders(string[] args)
         {
-            List<string> files = new List<string>();
+            List<string> folders = new List<string>();
             foreach (string folderPath in args)
             { 
 
@@ -448,12 +448,12 @@ namespace Image2PDF
                         continue;
                     }
 
-                    files.Add(folderPath);
+                    folders.Add(folderPath);
 
                 }
             }
 
-            return files.ToArray();
+            return folders.ToArray();
         }
 
         /// <summary>
