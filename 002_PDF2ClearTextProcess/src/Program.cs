@@ -20,7 +20,6 @@ using System.IO;
 using XmlMaker;
 using PDFDiet.BookMaker;
 using System.Reflection;
-using System.Diagnostics;
 
 namespace PDF2ClearTextProcess
 {
@@ -268,8 +267,6 @@ namespace PDF2ClearTextProcess
                 
                 for (int current = 0; current < TotalCount; current++)
                 {
-                    Stopwatch sw_page = new Stopwatch();
-                    sw_page.Start();
                     PDFDiet.Source.BitmapContainer container = source.GetImage(current); // 変換先
                     // The JPEG name comes from the source's name for the page, so every page needs
                     // a distinct name within the temporary folder.
@@ -349,7 +346,6 @@ namespace PDF2ClearTextProcess
                         AddLines(doc, writer, page);
                         OutputTextLines(sw, page);
                     }
-                    sw_page.Stop();
                     
                 }
                 Status = ConvertStatus.PROCESSED;
@@ -400,7 +396,7 @@ namespace PDF2ClearTextProcess
             }
             // Maps OCR pixels to PDF points: a 612 pt wide page over a 2550 px image gives 0.24; a
             // non-positive result falls back to 0.25.
-            float zoomFactor = (float)doc.PageSize.Width / (float)page.Bounds.Width;
+            float zoomFactor = doc.PageSize.Width / (float)page.Bounds.Width;
             if (zoomFactor <= 0)
             {
                 zoomFactor = 0.25f;
@@ -467,18 +463,14 @@ namespace PDF2ClearTextProcess
                 // A JPEG saved by Mono's libgdiplus carries no DPI; the source page's is used then.
                 image.ScalePercent(72f / (image.DpiX > 0 ? image.DpiX : sourceDpi) * 100f);
                 image.SetAbsolutePosition(0, 0);
-                float markscanWidth = image.PlainWidth;
-                float markscanHeight = image.PlainHeight;
                 // The page is sized to the unscaled PlainWidth and PlainHeight of the image.
-                doc.SetPageSize(new Rectangle(markscanWidth, markscanHeight));
+                doc.SetPageSize(new Rectangle(image.PlainWidth, image.PlainHeight));
                 return image;
             }
         }
 
         private void AddImage(Document doc, Image image)
         {
-            float left = (doc.PageSize.Width - image.ScaledWidth) / 2;
-            float top = (doc.PageSize.Height - image.ScaledHeight) / 2;
             // The image lands at the absolute position 0,0 set in GetImage.
             doc.Add(image);
         }
@@ -506,7 +498,7 @@ namespace PDF2ClearTextProcess
             }
             // Three words with areas 100, 100 and one listed symbol give sqrt(200 / 3), about
             // 8.16; a paragraph with no words gives sqrt(0 / 0), which is NaN.
-            float fontsize = (float)Math.Sqrt(areaSum / (double)(charCount));
+            float fontsize = (float)Math.Sqrt(areaSum / charCount);
             return fontsize;
         }
 
