@@ -301,14 +301,14 @@ namespace PDF2Image
         /// </summary>
         public Boolean OpenGhostscriptConverterDialog(GhostScriptConverter converter)
         {
-            var dailog = new GhostscriptParameterWindow();
-            dailog.Dispatcher = Dispatcher;
-            var result = dailog.ShowDialog() ?? false;
+            var dialog = new GhostscriptParameterWindow();
+            dialog.Dispatcher = Dispatcher;
+            var result = dialog.ShowDialog() ?? false;
 
             if (result)
             {
                 converter.MakeThumbnail = false;
-                converter.Settings = dailog.GetSetting();
+                converter.Settings = dialog.GetSetting();
                 converter.Settings.Lib = converter.Lib;
             }
 
