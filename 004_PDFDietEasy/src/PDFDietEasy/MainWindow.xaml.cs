@@ -78,8 +78,7 @@ namespace PDFDietEasy
             if (files != null && files.Length > 0)
             {
                 // ドラッグされてきたファイルパスのリストから処理を登録する
-                RunningMode mode = PDFDietEasy.App.Mode;
-                switch (mode)
+                switch (PDFDietEasy.App.Mode)
                 {
                     case RunningMode.PDF2ClearText:
                         MainViewModel.AddPDF2TextProcess(files);

@@ -91,13 +91,13 @@ namespace PDFDietEasy.classes
 			if (data.Contains("/") && data.Contains(":"))
 			{
 				var d = data.Split(new char[] { '/', ':' }, 3);
-				int finisheds = 0, pages = 0, progress = 0;
-				if (Int32.TryParse(d[0], out finisheds)
+				int finished = 0, pages = 0, progress = 0;
+				if (Int32.TryParse(d[0], out finished)
 					&& Int32.TryParse(d[1], out pages)
 					&& Int32.TryParse(d[2], out progress))
 				{
 					MaxPages = pages;
-					FinishedCount = finisheds;
+					FinishedCount = finished;
 					Progress = progress;
 					return;
 				}

@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Data;
 using System.Globalization;
-using SybeVo.Converter;
 
 namespace SybeVo.Converter
 {
@@ -37,8 +36,8 @@ namespace SybeVo.Converter
                 }
                 return list;
             }
-            var x = (PDFDiet.PageProgressionDirection)value;
-            switch (x)
+            var direction = (PDFDiet.PageProgressionDirection)value;
+            switch (direction)
             {
                 case PDFDiet.PageProgressionDirection.RightToLeft:
                     return PDFDietEasy.Properties.Resources.PageProgressionDirection_RTL;
