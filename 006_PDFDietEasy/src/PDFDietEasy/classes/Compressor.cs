@@ -49,10 +49,6 @@ namespace PDFDietEasy.classes
 			public uint dwProcessorLevel;
 			public uint dwProcessorRevision;
 		}
-		/// <summary>
-		/// Backing delegate for PropertyChanged, updated without locks by the accessors below.
-		/// </summary>
-		private PropertyChangedEventHandler g;
 		private bool _Enabled;
 		private ConvertStatus _Status;
 		private int _MaxPages;
@@ -60,40 +56,12 @@ namespace PDFDietEasy.classes
 		private string _ErrorMessage;
 		[DllImport("kernel32", EntryPoint = "GetSystemInfo")]
 		private static extern void GetSystemInfo(ref Compressor.SYSTEM_INFO ptmpsi);
-		public event PropertyChangedEventHandler PropertyChanged
-		{
-			add
-			{
-				// Lock-free subscribe: combine onto a snapshot and publish it only if no other
-				// thread changed the field meanwhile, otherwise retry with the newer value.
-				PropertyChangedEventHandler propertyChangedEventHandler = this.g;
-				PropertyChangedEventHandler propertyChangedEventHandler2;
-				do
-				{
-					propertyChangedEventHandler2 = propertyChangedEventHandler;
-					PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
-					propertyChangedEventHandler = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.g, value2, propertyChangedEventHandler2);
-				}
-				while (propertyChangedEventHandler != propertyChangedEventHandler2);
-			}
-			remove
-			{
-				PropertyChangedEventHandler propertyChangedEventHandler = this.g;
-				PropertyChangedEventHandler propertyChangedEventHandler2;
-				do
-				{
-					propertyChangedEventHandler2 = propertyChangedEventHandler;
-					PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
-					propertyChangedEventHandler = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.g, value2, propertyChangedEventHandler2);
-				}
-				while (propertyChangedEventHandler != propertyChangedEventHandler2);
-			}
-		}
+		public event PropertyChangedEventHandler PropertyChanged;
 		protected virtual void OnPropertyChanged(string propertyName)
 		{
 			// Copy to a local so a concurrent unsubscribe between the null check and the call
 			// cannot null it out.
-			PropertyChangedEventHandler propertyChanged = this.g;
+			PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
 			if (propertyChanged != null)
 			{
 				PropertyChangedEventArgs e = new PropertyChangedEventArgs(propertyName);
@@ -253,12 +221,11 @@ namespace PDFDietEasy.classes
 		{
 			// Leaves one core free for the UI thread but never goes below one worker: 8 processors
 			// give 7, and 1 processor gives 1.
-			Compressor.SYSTEM_INFO sYSTEM_INFO = default(Compressor.SYSTEM_INFO);
-			Compressor.GetSystemInfo(ref sYSTEM_INFO);
-			int num = Math.Max((int)sYSTEM_INFO.dwNumberOfProcessors - 1, 1);
+			Compressor.SYSTEM_INFO systemInfo = default(Compressor.SYSTEM_INFO);
+			Compressor.GetSystemInfo(ref systemInfo);
 			return new ParallelOptions
 			{
-				MaxDegreeOfParallelism = num
+				MaxDegreeOfParallelism = Math.Max((int)systemInfo.dwNumberOfProcessors - 1, 1)
 			};
 		}
 		/// <summary>
@@ -268,64 +235,64 @@ namespace PDFDietEasy.classes
 		/// </summary>
 		private TOC ReadTOC(List<PageInfo> srclist)
 		{
-			TOC tOC = new TOC();
+			TOC pdfTOC = new TOC();
 			if (this.Source is PDFSource)
 			{
 				this.Status = ConvertStatus.ReadTOC;
-				PDFTOCReader pDFTOCReader = new PDFTOCReader();
-				tOC = pDFTOCReader.Parse(this.Source.Source);
+				PDFTOCReader pdfTOCReader = new PDFTOCReader();
+				pdfTOC = pdfTOCReader.Parse(this.Source.Source);
 			}
-			TOC tOC2 = new TOC();
-			string tOCFilename = TOCReader.GetTOCFilename(this.Source.Source);
-			if (File.Exists(tOCFilename))
+			TOC fileTOC = new TOC();
+			string tocFilename = TOCReader.GetTOCFilename(this.Source.Source);
+			if (File.Exists(tocFilename))
 			{
 				// int.MaxValue is passed as the page limit so no TOC entry is cut off by page
 				// count.
-				tOC2 = TOCReader.Read(tOCFilename, 2147483647, this.Parameter);
+				fileTOC = TOCReader.Read(tocFilename, int.MaxValue, this.Parameter);
 			}
-			TOC tOC3 = new TOC();
+			TOC nombreTOC = new TOC();
 			if (this.Parameter.RemoveNombre)
 			{
-				tOC3 = TOCReader.PageInfo2TOC(srclist);
+				nombreTOC = TOCReader.PageInfo2TOC(srclist);
 			}
-			if (tOC2.HasChild)
+			if (fileTOC.HasChild)
 			{
-				return tOC2;
+				return fileTOC;
 			}
-			if (tOC.HasChild)
+			if (pdfTOC.HasChild)
 			{
-				return tOC;
+				return pdfTOC;
 			}
-			return tOC3;
+			return nombreTOC;
 		}
 		public void Start()
 		{
 			try
 			{
 				this.Status = ConvertStatus.ChainSettings;
-				ISource iSource = null;
+				ISource pageSource = null;
 				// An empty string means no splitting happened, either because it is disabled or
 				// because it failed, and the original source is used unchanged.
-				string text = this.SplitSourceImage();
-				if (!"".Equals(text))
+				string splitFolder = this.SplitSourceImage();
+				if (!"".Equals(splitFolder))
 				{
 					// Split halves are read back through a folder source, so later steps see each
 					// half as its own page.
-					iSource = new FolderSource();
-					iSource.Source = text;
-					iSource.Open();
-					this.MaxPages = iSource.MaxPages;
+					pageSource = new FolderSource();
+					pageSource.Source = splitFolder;
+					pageSource.Open();
+					this.MaxPages = pageSource.MaxPages;
 				}
 				else
 				{
-					iSource = this.Source;
+					pageSource = this.Source;
 				}
-				int num = this.Source.MaxPages * (this.Parameter.EnableSplitImageFilter ? 2 : 1);
-				num /= (this.Parameter.EnableCombinePage ? 2 : 1);
-				num *= (this.Parameter.EnablePostSplitImageFilter ? 2 : 1);
+				int outputPages = this.Source.MaxPages * (this.Parameter.EnableSplitImageFilter ? 2 : 1);
+				outputPages /= (this.Parameter.EnableCombinePage ? 2 : 1);
+				outputPages *= (this.Parameter.EnablePostSplitImageFilter ? 2 : 1);
 				// The page source gets a filter list holding only the pre-rotation step, separate
 				// from the main Filter used in Compress.
-				iSource.Filter = new FilterList
+				pageSource.Filter = new FilterList
 				{
 					Filters = new List<IBitmapFilter>
 					{
@@ -342,7 +309,7 @@ namespace PDFDietEasy.classes
 				FilterChainParam filterChainParam = null;
 				// Analysis results are cached as XML beside the output and named after the source
 				// actually read. With splitting this is the temporary split folder's name.
-				string path = Path.Combine(Path.GetDirectoryName(this.OutputPath), Path.GetFileNameWithoutExtension(iSource.Source) + ".xml");
+				string path = Path.Combine(Path.GetDirectoryName(this.OutputPath), Path.GetFileNameWithoutExtension(pageSource.Source) + ".xml");
 				if (File.Exists(path))
 				{
 					filterChainParam = LocalSettings.Load<FilterChainParam>(path);
@@ -351,7 +318,7 @@ namespace PDFDietEasy.classes
 				{
 					// Only computed when no readable cache exists; saving it is optional so later
 					// runs can skip the area pass.
-					filterChainParam = this.AreaCheck(iSource);
+					filterChainParam = this.AreaCheck(pageSource);
 					if (this.Parameter.OutputAnalyzeData)
 					{
 						LocalSettings.Save<FilterChainParam>(filterChainParam, path);
@@ -365,33 +332,33 @@ namespace PDFDietEasy.classes
 					srclist = NombreRemover2.SetIsNombre(filterChainParam.BookInfo, false, this.Parameter.NombreOffsetThresholdPer, this.Parameter.NombreRemoveThreshold);
 				}
 				PageRectAverage.SetRecompress(filterChainParam);
-				TOC tOC = this.ReadTOC(srclist);
-				TOCReader.OffsetPageNumber(tOC, this.Parameter);
-				this.Sink.TOC = tOC;
+				TOC toc = this.ReadTOC(srclist);
+				TOCReader.OffsetPageNumber(toc, this.Parameter);
+				this.Sink.TOC = toc;
 				// If the sink cannot open, Start returns quietly: no error is recorded and Status
 				// stays at its last value.
 				if (!this.Sink.Open())
 				{
 					return;
 				}
-				string iSBN = ISBNDownloader.GetISBN(this.Source);
-				ISBNData iSBNData = new ISBNData();
-				if (!"".Equals(iSBN))
+				string isbn = ISBNDownloader.GetISBN(this.Source);
+				ISBNData isbnData = new ISBNData();
+				if (!"".Equals(isbn))
 				{
 					// Sink metadata is only overwritten when a non-empty ISBN was found and the
 					// lookup returned data; creator and publisher are joined by a space into
 					// Author.
-					iSBNData = ISBNDownloader.Start(iSBN);
-					if (!iSBNData.IsEmpty)
+					isbnData = ISBNDownloader.Start(isbn);
+					if (!isbnData.IsEmpty)
 					{
-						this.Sink.Maker.Title = iSBNData.Title;
-						this.Sink.Maker.Subject = iSBNData.SubTitle;
-						this.Sink.Maker.Keywords = iSBNData.Subject;
-						this.Sink.Maker.Author = iSBNData.Creator + " " + iSBNData.Publisher;
+						this.Sink.Maker.Title = isbnData.Title;
+						this.Sink.Maker.Subject = isbnData.SubTitle;
+						this.Sink.Maker.Keywords = isbnData.Subject;
+						this.Sink.Maker.Author = isbnData.Creator + " " + isbnData.Publisher;
 					}
 				}
 				this.Status = ConvertStatus.Converting;
-				this.Compress(iSource, filterChainParam);
+				this.Compress(pageSource, filterChainParam);
 				if (this.Status == ConvertStatus.Error)
 				{
 					return;
@@ -501,8 +468,7 @@ namespace PDFDietEasy.classes
 					// Each page's image is disposed right after analysis to keep memory low across
 					// the whole book.
 					filterParam.Dispose();
-					int finishedCount = this.FinishedCount;
-					this.FinishedCount = finishedCount + 1;
+					this.FinishedCount++;
 				});
 			}
 			else
@@ -540,21 +506,19 @@ namespace PDFDietEasy.classes
 			{
 				this.FinishedCount = 0;
 				this.MaxPages = source.MaxPages;
-				bool enableMultiThread = this.Parameter.EnableMultiThread;
-				int maxPages = this.MaxPages;
-				List<List<int>> _1stPagesList = Compressor.Get1stPagesList(this.Parameter.EnableCombinePage, maxPages);
-				if (enableMultiThread)
+				List<List<int>> pagesList = Compressor.Get1stPagesList(this.Parameter.EnableCombinePage, this.MaxPages);
+				if (this.Parameter.EnableMultiThread)
 				{
-					Parallel.ForEach<List<int>>(_1stPagesList, this.GetParallelOptions(), delegate(List<int> i)
+					Parallel.ForEach(pagesList, this.GetParallelOptions(), delegate(List<int> pages)
 					{
-						this.Run1stStep(source, chainparam, i);
+						this.Run1stStep(source, chainparam, pages);
 					});
 				}
 				else
 				{
-					foreach (List<int> list in _1stPagesList)
+					foreach (List<int> pages in pagesList)
 					{
-						this.Run1stStep(source, chainparam, list);
+						this.Run1stStep(source, chainparam, pages);
 					}
 				}
 				GC.Collect();
@@ -582,12 +546,12 @@ namespace PDFDietEasy.classes
 			try
 			{
 				string[] files = Directory.GetFiles(foldername);
-				Array.Sort<string>(files);
+				Array.Sort(files);
 				if (files.Length > 0)
 				{
 					List<string> list = new List<string>(files);
 					list.RemoveAt(0);
-					files = list.ToArray<string>();
+					files = list.ToArray();
 				}
 				this.MaxPages = files.Length;
 				if (this.Parameter.EnableMultiThread)
@@ -599,10 +563,8 @@ namespace PDFDietEasy.classes
 				}
 				else
 				{
-					string[] array = files;
-					for (int i = 0; i < array.Length; i++)
+					foreach (string f in files)
 					{
-						string f = array[i];
 						this.Conv(f, quality, qualityValue);
 					}
 				}
@@ -625,9 +587,7 @@ namespace PDFDietEasy.classes
 		{
 			if (quality == InternalImageQuality.Lossless)
 			{
-				string text = Path.ChangeExtension(f, ".jp2");
-				bool flag = PDFDiet.Imaging.ImageToJP2(f, text);
-				if (flag && File.Exists(f))
+				if (PDFDiet.Imaging.ImageToJP2(f, Path.ChangeExtension(f, ".jp2")) && File.Exists(f))
 				{
 					File.Delete(f);
 				}
@@ -642,7 +602,7 @@ namespace PDFDietEasy.classes
 			bitmapImage.EndInit();
 			BitmapEncoder bitmapEncoder = null;
 			FormatConvertedBitmap formatConvertedBitmap = null;
-			string text2 = f;
+			string convertedPath = f;
 			if (quality == InternalImageQuality.JPEG1Less || quality == InternalImageQuality.JPEG2Less)
 			{
 				bitmapEncoder = new JpegBitmapEncoder
@@ -650,7 +610,7 @@ namespace PDFDietEasy.classes
 					QualityLevel = this.Parameter.InternalImageQualityValue
 				};
 				formatConvertedBitmap = new FormatConvertedBitmap(bitmapImage, System.Windows.Media.PixelFormats.Bgr24, null, 0.0);
-				text2 = Path.ChangeExtension(text2, ".jpg");
+				convertedPath = Path.ChangeExtension(convertedPath, ".jpg");
 			}
 			else if (quality == InternalImageQuality.PNGLess)
 			{
@@ -659,9 +619,9 @@ namespace PDFDietEasy.classes
 					Interlace = PngInterlaceOption.Off
 				};
 				formatConvertedBitmap = new FormatConvertedBitmap(bitmapImage, System.Windows.Media.PixelFormats.Indexed4, BitmapPalettes.Gray4, 0.0);
-				text2 = Path.ChangeExtension(text2, ".png");
+				convertedPath = Path.ChangeExtension(convertedPath, ".png");
 			}
-			using (FileStream fileStream = new FileStream(text2, FileMode.Create))
+			using (FileStream fileStream = new FileStream(convertedPath, FileMode.Create))
 			{
 				bitmapEncoder.Frames.Add(BitmapFrame.Create(formatConvertedBitmap));
 				bitmapEncoder.Save(fileStream);
@@ -670,7 +630,7 @@ namespace PDFDietEasy.classes
 			{
 				// Only a changed extension leaves an old file to remove; failures to delete are
 				// ignored.
-				if (!f.Equals(text2))
+				if (!f.Equals(convertedPath))
 				{
 					File.Delete(f);
 				}
@@ -692,22 +652,22 @@ namespace PDFDietEasy.classes
 			{
 				for (int i = 0; i < maxPages; i += 2)
 				{
-					List<int> list2 = new List<int>();
-					list2.Add((i + 1 < maxPages) ? i : (i * -1));
+					List<int> pages = new List<int>();
+					pages.Add((i + 1 < maxPages) ? i : (i * -1));
 					if (i + 1 < maxPages)
 					{
-						list2.Add(i + 1);
+						pages.Add(i + 1);
 					}
-					list.Add(list2);
+					list.Add(pages);
 				}
 			}
 			else
 			{
-				for (int j = 0; j < maxPages; j++)
+				for (int i = 0; i < maxPages; i++)
 				{
-					List<int> list3 = new List<int>();
-					list3.Add(j);
-					list.Add(list3);
+					List<int> pages = new List<int>();
+					pages.Add(i);
+					list.Add(pages);
 				}
 			}
 			return list;
@@ -717,7 +677,7 @@ namespace PDFDietEasy.classes
 		/// image and pushes it to the sink. Blank pages are skipped when RemoveWhitePage is on, and
 		/// they do not advance FinishedCount.
 		/// </summary>
-		private void Run1stStep(ISource source, FilterChainParam chainparam, List<int> list)
+		private void Run1stStep(ISource source, FilterChainParam chainparam, List<int> pages)
 		{
 			// Once any unit has failed, later units return immediately instead of producing more
 			// output.
@@ -727,28 +687,28 @@ namespace PDFDietEasy.classes
 			}
 			// Each call clones the filter chain so parallel units never share filter state; the
 			// ScaleImage found in the clone is the last one in the list.
-			IBitmapFilter bitmapFilter = (IBitmapFilter)((ICloneable)this.Filter).Clone();
+			IBitmapFilter filter = (IBitmapFilter)((ICloneable)this.Filter).Clone();
 			chainparam = (FilterChainParam)chainparam.Clone();
-			IBitmapFilter bitmapFilter2 = null;
-			foreach (IBitmapFilter item in (bitmapFilter as FilterList).Filters)
+			IBitmapFilter scaleFilter = null;
+			foreach (IBitmapFilter item in (filter as FilterList).Filters)
 			{
 				if (item is ScaleImage)
 				{
-					bitmapFilter2 = item;
+					scaleFilter = item;
 				}
 			}
-			foreach (int num in list)
+			foreach (int index in pages)
 			{
 				try
 				{
-					PageInfo pageInfo = chainparam.BookInfo.Pages[(num < 0) ? (num * -1) : num];
+					PageInfo pageInfo = chainparam.BookInfo.Pages[(index < 0) ? (index * -1) : index];
 					// A negated index or a one-entry list tells the filters this page is not
 					// combined with a partner.
-					bool isOneImage = num < 0 || list.Count == 1;
-					int num2 = (num < 0) ? (num * -1) : num;
+					bool isOneImage = index < 0 || pages.Count == 1;
+					int pageIndex = (index < 0) ? (index * -1) : index;
 					if (!this.Parameter.RemoveWhitePage || !pageInfo.IsBlankPage)
 					{
-						BitmapContainer image = source.GetImage(num2);
+						BitmapContainer image = source.GetImage(pageIndex);
 						if (image == null)
 						{
 							// A missing image ends this unit's remaining pages, not the whole
@@ -756,11 +716,11 @@ namespace PDFDietEasy.classes
 							break;
 						}
 						chainparam.IsOneImage = isOneImage;
-						List<FilterParam> list2 = new List<FilterParam>
+						List<FilterParam> filterParams = new List<FilterParam>
 						{
 							new FilterParam
 							{
-								Index = num2,
+								Index = pageIndex,
 								Image = image.Image,
 								ChainParam = chainparam
 							}
@@ -769,15 +729,15 @@ namespace PDFDietEasy.classes
 						// instead of the full chain.
 						if (this.Parameter.FirstPageOnlyScaleFiltered && pageInfo.PageIndex == 0)
 						{
-							bitmapFilter2.GetImage(list2);
+							scaleFilter.GetImage(filterParams);
 						}
 						else
 						{
-							bitmapFilter.GetImage(list2);
+							filter.GetImage(filterParams);
 						}
-						string filename = Path.GetFileNameWithoutExtension(source.GetName(num2)) + ".jpg";
-						this.Sink.Push(list2, filename, ImageFormat.Jpeg, (int)image.HorizonalResolution);
-						foreach (FilterParam filterParam in list2)
+						string filename = Path.GetFileNameWithoutExtension(source.GetName(pageIndex)) + ".jpg";
+						this.Sink.Push(filterParams, filename, ImageFormat.Jpeg, (int)image.HorizonalResolution);
+						foreach (FilterParam filterParam in filterParams)
 						{
 							filterParam.Dispose();
 						}
