@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 
 
 using iTextSharp.text.pdf;
-using PRStream = iTextSharp.text.pdf.PrStream;
-using PRIndirectReference = iTextSharp.text.pdf.PrIndirectReference;
 
 using PDFDiet.Source;
 
@@ -35,9 +32,9 @@ namespace PDFDiet.Converter
         {
             get
             {
-                string current = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                string preLibrary = Path.Combine(Path.GetDirectoryName(current), "itextsharp.dll");
-                return File.Exists(preLibrary);
+                string assemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                string libraryPath = Path.Combine(Path.GetDirectoryName(assemblyPath), "itextsharp.dll");
+                return File.Exists(libraryPath);
             }
         }
 
@@ -105,13 +102,12 @@ namespace PDFDiet.Converter
             {
                 var reader = new PdfReader(filename);
                 var random = new RandomAccessFileOrArray(filename);
-                var outputBase = Path.GetFileNameWithoutExtension(filename);
                 var numbers = reader.NumberOfPages;
 
                 for (int i = 1; i <= numbers; i++)
                 {
 
-                    var dic = (PdfDictionary)reader.GetPageN(i);
+                    var dic = reader.GetPageN(i);
                     List<PdfObject> objs = FindImageInPDFDictionaries(dic);
                     if (objs.Count == 0)
                     {
@@ -160,7 +156,6 @@ namespace PDFDiet.Converter
         {
             var reader = new PdfReader(filename);
             var random = new RandomAccessFileOrArray(filename);
-            var outputBase = Path.GetFileNameWithoutExtension(filename);
             var numberOfPages = reader.NumberOfPages;
             
 
@@ -256,7 +251,7 @@ namespace PDFDiet.Converter
             PdfDictionary dic = reader.GetPageN(pageNumber);
 
             List<PdfObject> objs = FindImageInPDFDictionaries(dic);
-            var rotDeg = PDFUtils.GetRotateDegreee(dic);
+            var rotDeg = PDFUtils.GetRotateDegree(dic);
             var is180Rotate = PDFUtils.IsRotate180(reader, dic);
 
 
@@ -309,7 +304,7 @@ namespace PDFDiet.Converter
             List<PdfObject> objs = FindImageInPDFDictionaries(dic);
             ImageFormat saveFormat;
             
-            var rotDeg = PDFUtils.GetRotateDegreee(dic);
+            var rotDeg = PDFUtils.GetRotateDegree(dic);
             var is180Rotate = PDFUtils.IsRotate180(reader, dic);
             var cMatrix = PDFUtils.GetCMatrix(reader, dic);
 
@@ -484,15 +479,15 @@ namespace PDFDiet.Converter
         {
             //objからindirectな奴抜いて画像オブジェクトに
 
-            var indReference = (PRIndirectReference)obj;
-            var id = Convert.ToInt32(indReference.Number.ToString(CultureInfo.InvariantCulture));
+            var indReference = (PrIndirectReference)obj;
+            var id = indReference.Number;
 
             PdfObject objC = reader.GetPdfObject(id);
 
             //画像必要なパラメータ抜き取り
             PdfStream newPdfStream = (iTextSharp.text.pdf.PdfStream)objC;
             //MEMO::Objに 見つかった。
-            byte[] bytes = iTextSharp.text.pdf.PdfReader.GetStreamBytesRaw((PRStream)newPdfStream);
+            byte[] bytes = iTextSharp.text.pdf.PdfReader.GetStreamBytesRaw((PrStream)newPdfStream);
 
             if (bytes == null)
             {
@@ -517,7 +512,7 @@ namespace PDFDiet.Converter
 
                 case "/CCITTFaxDecode":
 
-                    var decodeParms = (PdfDictionary)((PdfDictionary)newPdfStream).Get(PdfName.Decodeparms);
+                    var decodeParms = (PdfDictionary)newPdfStream.Get(PdfName.Decodeparms);
                     var k = int.Parse((decodeParms?.Get(PdfName.K) ?? new PdfNumber(0)).ToString());//いる
 
                     return SaveCCITTDecode(filename, bytes, imageParam.Width, imageParam.Height, imageParam.Bpp, k, is180Rotate);
@@ -538,15 +533,15 @@ namespace PDFDiet.Converter
         {
             //objからindirectな奴抜いて画像オブジェクトに
 
-            var indReference = (PRIndirectReference)obj;
-            var id = Convert.ToInt32(indReference.Number.ToString(CultureInfo.InvariantCulture));
+            var indReference = (PrIndirectReference)obj;
+            var id = indReference.Number;
 
             PdfObject objC = reader.GetPdfObject(id);
 
             //画像必要なパラメータ抜き取り
             PdfStream newPdfStream = (iTextSharp.text.pdf.PdfStream)objC;
             //MEMO::Objに 見つかった。
-            byte[] bytes = iTextSharp.text.pdf.PdfReader.GetStreamBytesRaw((PRStream)newPdfStream);
+            byte[] bytes = iTextSharp.text.pdf.PdfReader.GetStreamBytesRaw((PrStream)newPdfStream);
 
 
             if (bytes == null)
@@ -587,7 +582,7 @@ namespace PDFDiet.Converter
                 case "/CCITTFaxDecode":
                     imageParam.Type = PDFSourceImageType.CCITTFaxDecode;
 
-                    var decodeParms = (PdfDictionary)((PdfDictionary)newPdfStream).Get(PdfName.Decodeparms);
+                    var decodeParms = (PdfDictionary)newPdfStream.Get(PdfName.Decodeparms);
                     var k = int.Parse((decodeParms?.Get(PdfName.K) ?? new PdfNumber(0)).ToString());//いる
                     saveFormat = ImageFormat.Tiff;
 
@@ -707,7 +702,7 @@ namespace PDFDiet.Converter
 
         private static bool SaveFlateDecode(string filename, byte[] bytes, int width, int height, int bpp, bool is180Rotate)
         {
-            var fileNameTif = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileNameWithoutExtension(filename) + Convert.ToString(".tif"));
+            var fileNameTif = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileNameWithoutExtension(filename) + ".tif");
             var tif = Tiff.Open(fileNameTif, "w");
             tif.SetField(TiffTag.IMAGEWIDTH, width);
             tif.SetField(TiffTag.IMAGELENGTH, height);
@@ -761,7 +756,7 @@ namespace PDFDiet.Converter
 
         private static bool SaveRunLength(string filename, byte[] bytes, int width, int height, int bpp, bool is180Rotate)
         {
-            var fileNameTif = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileNameWithoutExtension(filename) + Convert.ToString(".tif"));
+            var fileNameTif = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileNameWithoutExtension(filename) + ".tif");
             var tif = Tiff.Open(fileNameTif, "w");
             tif.SetField(TiffTag.IMAGEWIDTH, width);
             tif.SetField(TiffTag.IMAGELENGTH, height);
@@ -811,7 +806,7 @@ namespace PDFDiet.Converter
         }
         private static bool SaveCCITTDecode(string filename, byte[] bytes, int width, int height, int bpp, int k, bool is180Rotate)
         {
-            var fileNameTif = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileNameWithoutExtension(filename) + Convert.ToString(".tif"));
+            var fileNameTif = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileNameWithoutExtension(filename) + ".tif");
             var tif = Tiff.Open(fileNameTif, "w");
             tif.SetField(TiffTag.IMAGEWIDTH, width);
             tif.SetField(TiffTag.IMAGELENGTH, height);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using iTextSharp.text.pdf;
-using PRIndirectReference = iTextSharp.text.pdf.PrIndirectReference;
 using System.Text;
 using System;
 
@@ -16,21 +15,21 @@ namespace PDFDiet.Source
         {
             try
             {
-                var Index = new TOC();
-                Index.Depth = -1;
+                var root = new TOC();
+                root.Depth = -1;
 
                 PdfReader reader = new PdfReader(filename);
                 PdfDictionary catalog = reader.Catalog;
                 PdfDictionary outlines = catalog.GetAsDict(PdfName.Outlines);
                 if (outlines == null)
                 {
-                    return Index;
+                    return root;
                 }
 
                 PdfDictionary first = outlines.GetAsDict(PdfName.First);
                 if (first == null)
                 {
-                    return Index;
+                    return root;
                 }
 
 
@@ -45,11 +44,11 @@ namespace PDFDiet.Source
 
                 if (first != null)
                 {
-                    GetNext(Index, 0, first);
+                    GetNext(root, 0, first);
                 }
 
-                TOCReader.SetIndex(Index);
-                return Index;
+                TOCReader.SetIndex(root);
+                return root;
             }
             catch (Exception)
             {
@@ -80,9 +79,9 @@ namespace PDFDiet.Source
                 if (arr != null)
                 foreach (PdfObject o in arr.ArrayList)
                 {
-                    if (o is PRIndirectReference)
+                    if (o is PrIndirectReference)
                     {
-                        PRIndirectReference iref = o as PRIndirectReference;
+                        PrIndirectReference iref = o as PrIndirectReference;
                         if (iref != null)
                         {
                             PdfObject pdfObj = iref.Reader.GetPdfObject(iref.Number);

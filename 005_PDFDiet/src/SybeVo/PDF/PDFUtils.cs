@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using iTextSharp.text.pdf;
-using PRStream = iTextSharp.text.pdf.PrStream;
-using PRIndirectReference = iTextSharp.text.pdf.PrIndirectReference;
 
 namespace SybeVo.PDF
 {
@@ -13,20 +11,20 @@ namespace SybeVo.PDF
         public static bool IsRotate180(PdfReader reader, PdfDictionary dic)
         {
             //コンテントのCMの値をチェックして回転しているかどうか判定する
-            double d = GetRotateDegreee(dic);
+            double d = GetRotateDegree(dic);
             if (Math.Floor(d) == 180) { return true; }
             return IsRotate180(GetCMatrix(reader, dic));
         }
         public static void Test_GetCMatrix()
         {
             byte[] src1 = new byte[] { };
-            ParseCMatrixytes(src1);
+            ParseCMatrixBytes(src1);
             byte[] src2 = new byte[] { 0, 0, 0, 0, 0 };
-            ParseCMatrixytes(src2);
+            ParseCMatrixBytes(src2);
             byte[] src3 = new byte[] { 0, 113, 0, 0, 0 };
-            ParseCMatrixytes(src3);
+            ParseCMatrixBytes(src3);
             byte[] src4 = new byte[] { 0, 113, 0, 0, 99 };
-            ParseCMatrixytes(src4);
+            ParseCMatrixBytes(src4);
         }
         public static double[] GetCMatrix(PdfReader reader, PdfDictionary dic)
         {
@@ -37,9 +35,9 @@ namespace SybeVo.PDF
                 if (r.IsArray()) { r = PdfReader.GetPdfObject(((PdfArray)r).ArrayList[0]); }
                 PdfStream pstream = (PdfStream)r;
                 if (pstream == null) { return new double[] { }; }
-                byte[] content = PdfReader.GetStreamBytes((PRStream)pstream);
+                byte[] content = PdfReader.GetStreamBytes((PrStream)pstream);
                 if (content == null || content.Length < 1) { return new double[] { }; }
-                return ParseCMatrixytes(content);
+                return ParseCMatrixBytes(content);
             }
             catch
             {
@@ -47,7 +45,7 @@ namespace SybeVo.PDF
             }
             
         }
-        public static double[] ParseCMatrixytes(byte[] bytes)
+        public static double[] ParseCMatrixBytes(byte[] bytes)
         {
             try
             {
@@ -104,7 +102,7 @@ namespace SybeVo.PDF
             }
             return (int)values[0] < 0 && (int)values[3] < 0;
         }
-        public static double GetRotateDegreee(PdfDictionary pg)
+        public static double GetRotateDegree(PdfDictionary pg)
         {
             if (pg.Contains(PdfName.Rotate))
             {
