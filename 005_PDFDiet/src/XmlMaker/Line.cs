@@ -50,7 +50,7 @@ namespace XmlMaker
 			get
 			{
 				// 一回作ったらその結果を利用していく
-				if (_Direction == 0)
+				if (_Direction == LineDirection.None)
 				{
 					// Autoで初期はセット
 					_Direction = GetDirection();
@@ -72,9 +72,6 @@ namespace XmlMaker
 			else if (Words.Count == 2)
 			{
 				// 二文字だった場合
-				var word1 = Words[0];
-				var word2 = Words[1];
-
 				var bounds = Bounds;
 
 				var sho = (float)(bounds.Width / bounds.Height);
@@ -90,9 +87,6 @@ namespace XmlMaker
 			else
 			{
 				// 通常時文字列単位での方向性を位置から推論する
-				var word1 = Words[0];
-				var word2 = Words[2];
-
 				var bounds = Bounds;
 
 				var sho = (float)(bounds.Width / bounds.Height);

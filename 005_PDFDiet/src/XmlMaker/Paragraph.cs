@@ -377,9 +377,9 @@ namespace XmlMaker
                     {
                         continue;
                     }
-                    LineDirection targetDir = baseLine.Direction;
-                    LineDirection targetDir2 = targetLine.Direction;
-                    if (targetDir == LineDirection.Vertical && targetDir2 == LineDirection.Vertical)
+                    LineDirection baseDirection = baseLine.Direction;
+                    LineDirection targetDirection = targetLine.Direction;
+                    if (baseDirection == LineDirection.Vertical && targetDirection == LineDirection.Vertical)
                     {
                         Rect searchRect = baseLine.Bounds;
                         Rect r = targetLine.Bounds;
@@ -397,7 +397,7 @@ namespace XmlMaker
                             }
                         }
                     }
-                    else if (targetDir == LineDirection.Horizontal && targetDir2 == LineDirection.Horizontal)
+                    else if (baseDirection == LineDirection.Horizontal && targetDirection == LineDirection.Horizontal)
                     {
                         Rect searchRect = baseLine.Bounds;
                         Rect r = targetLine.Bounds;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
-using System.Diagnostics;
 using PDFDiet.Source;
 using System.Drawing;
 
@@ -86,8 +85,6 @@ namespace PDFDietLibrary.Misc
         /// <returns>ISBN</returns>
         public static string GetISBN(ISource source)
         {
-            Stopwatch sw = new Stopwatch();
-            sw.Start();
             ZBar.ImageScanner scanner = new ZBar.ImageScanner();
             scanner.Cache = false;
             scanner.SetConfiguration(ZBar.SymbolType.ISBN13, ZBar.Config.Enable, 1);
@@ -102,11 +99,11 @@ namespace PDFDietLibrary.Misc
                 {
 
                     List<ZBar.Symbol> symbols = scanner.Scan(source.GetImage(i).Image);
-                    IEnumerable<ZBar.Symbol> symbolist = from ZBar.Symbol s in symbols where s.Type == ZBar.SymbolType.ISBN13 || s.Type == ZBar.SymbolType.ISBN10 select s;
+                    IEnumerable<ZBar.Symbol> symbolList = from s in symbols where s.Type == ZBar.SymbolType.ISBN13 || s.Type == ZBar.SymbolType.ISBN10 select s;
                     //バーコードが見つかる
-                    if (symbolist != null && symbolist.Count() > 0)
+                    if (symbolList != null && symbolList.Count() > 0)
                     {
-                        return symbolist.First().Data;
+                        return symbolList.First().Data;
                     }
                     //末尾から数ページ分だけ調べる
                     if (count > 3)

@@ -71,9 +71,9 @@ namespace SybeVo.Data
         {
             try
             {
-                using (StreamReader sw = new StreamReader(filename))
+                using (StreamReader sr = new StreamReader(filename))
                 {
-                    return LocalSettings.Deserialize<T>(sw.ReadToEnd());
+                    return LocalSettings.Deserialize<T>(sr.ReadToEnd());
                 }
             }
             catch (Exception)
