@@ -38,7 +38,7 @@ namespace PDFDiet
                 return false;
             }
 
-            return true; ;
+            return true;
         }
 
         /// <summary>
@@ -84,30 +84,30 @@ namespace PDFDiet
         /// <summary>
         /// 返回灰度图像，将图像转化为灰度图象。
         /// </summary>
-        /// <param name="ipl1"></param>
+        /// <param name="iplImage"></param>
         /// <returns></returns>
-        public static IplImage GetGrayScaleImage(IplImage ipl1)
+        public static IplImage GetGrayScaleImage(IplImage iplImage)
         {
             IplImage rImage;
-            if (ipl1.ElemType == MatrixType.U8C4)//RGBA 32
+            if (iplImage.ElemType == MatrixType.U8C4)//RGBA 32
             {
-                rImage = new IplImage(ipl1.Size, BitDepth.U8, 1);
-                Cv.CvtColor(ipl1, rImage, ColorConversion.BgraToGray);
+                rImage = new IplImage(iplImage.Size, BitDepth.U8, 1);
+                Cv.CvtColor(iplImage, rImage, ColorConversion.BgraToGray);
                 return rImage;
             }
-            if (ipl1.ElemType == MatrixType.U8C3)//RGB 24
+            if (iplImage.ElemType == MatrixType.U8C3)//RGB 24
             {
-                rImage = new IplImage(ipl1.Size, BitDepth.U8, 1);
-                Cv.CvtColor(ipl1, rImage, ColorConversion.BgrToGray);
+                rImage = new IplImage(iplImage.Size, BitDepth.U8, 1);
+                Cv.CvtColor(iplImage, rImage, ColorConversion.BgrToGray);
                 return rImage;
             }
-            if (ipl1.ElemType == MatrixType.U8C1)//Gray 8
+            if (iplImage.ElemType == MatrixType.U8C1)//Gray 8
             {
-                return ipl1;
+                return iplImage;
             }
 
-            rImage = new IplImage(ipl1.Size, BitDepth.U8, 1);
-            Cv.CvtColor(ipl1, rImage, ColorConversion.BgrToGray);
+            rImage = new IplImage(iplImage.Size, BitDepth.U8, 1);
+            Cv.CvtColor(iplImage, rImage, ColorConversion.BgrToGray);
             return rImage;
         }
 
@@ -158,7 +158,7 @@ namespace PDFDiet
         /// <returns></returns>
         public static Bitmap GetCenterImage(Bitmap srcImage, bool horizontal, float centerPercentage)
         {
-            Bitmap dstImgae = null;
+            Bitmap dstImage = null;
             Graphics g = null;
 
             int w = 0;              //抠中间图像的宽度
@@ -187,15 +187,15 @@ namespace PDFDiet
                 return srcImage.Clone(new Rectangle(drawX, drawY, w, h), srcImage.PixelFormat);
 
             //绘制截图图像
-            dstImgae = new Bitmap(w, h, srcImage.PixelFormat);
+            dstImage = new Bitmap(w, h, srcImage.PixelFormat);
 
-            g = Graphics.FromImage(dstImgae);
+            g = Graphics.FromImage(dstImage);
             Rectangle destRect = new Rectangle(drawX, drawY, w, h);
             Rectangle destRectImage = new Rectangle(0, 0, w, h);
             g.DrawImage(srcImage, destRectImage, destRect, GraphicsUnit.Pixel);
             g.Dispose();
 
-            return dstImgae;
+            return dstImage;
         }
 
 

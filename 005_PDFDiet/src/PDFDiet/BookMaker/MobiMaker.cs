@@ -198,8 +198,8 @@ namespace PDFDiet.BookMaker
                     {
                         // ncx要素を挿入する
                         var navpointtext = toc.ToNavPoint(ContentFiles, "");
-                        var tochfilename = Path.Combine(tempfolder, MobiMaker.TOCDefineFilename);
-                        File.WriteAllText(tochfilename, tocDefine.Replace("%NAVPOINTS%", navpointtext));
+                        var tocdefinefilename = Path.Combine(tempfolder, MobiMaker.TOCDefineFilename);
+                        File.WriteAllText(tocdefinefilename, tocDefine.Replace("%NAVPOINTS%", navpointtext));
                     }
                     catch (Exception ex)
                     {

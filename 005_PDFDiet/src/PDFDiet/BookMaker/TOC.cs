@@ -103,7 +103,7 @@ namespace PDFDiet.BookMaker
                 sb.AppendLine(string.Format("\t<navPoint id=\"navPoint-{0}\" playOrder=\"{1}\">", Page.ToString(), Index + 1));
                 sb.AppendLine("\t\t<navLabel>");
                 sb.AppendLine(string.Format("\t\t\t<text>{0}</text>", System.Net.WebUtility.HtmlEncode(Title)));
-                sb.AppendLine(string.Format("\t\t</navLabel>"));
+                sb.AppendLine("\t\t</navLabel>");
                 sb.AppendLine(string.Format("\t\t<content src=\"{0}\"/>", System.IO.Path.Combine(contentFolder, Path.GetFileName(contentfiles[pagenum]))));
             }
 

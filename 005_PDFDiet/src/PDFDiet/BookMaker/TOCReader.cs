@@ -86,11 +86,8 @@ namespace PDFDiet.BookMaker
         {
             try
             {
-                var list = new List<TOC>();
-
                 var t = new TOC();
                 t.Depth = -1;
-                list.Add(t);
 
                 using(var sr = new StringReader(text))
                 {

@@ -86,13 +86,12 @@ namespace PDFDiet.Converter
         /// <param name="outputPath">出力フォルダ</param>
         public void Extract(string filename, string outputPath)
         {
-            string dstFolder = outputPath;
             string[] srcFiles = Directory.GetFiles(filename);
             Array.Sort(srcFiles);
 
-            if (!Directory.Exists(dstFolder))
+            if (!Directory.Exists(outputPath))
             {
-                Directory.CreateDirectory(dstFolder);
+                Directory.CreateDirectory(outputPath);
             }
 
             if (Start != null)
@@ -105,7 +104,7 @@ namespace PDFDiet.Converter
                 Parallel.For(0, srcFiles.Length, (int i, ParallelLoopState loopState) =>
                 {
                     string srcName = srcFiles[i];
-                    string dstName = Path.Combine(dstFolder, Path.GetFileNameWithoutExtension(srcName) + FilenameExtension);
+                    string dstName = Path.Combine(outputPath, Path.GetFileNameWithoutExtension(srcName) + FilenameExtension);
                     Save(srcName, dstName);
 
                     if (Progress != null)
@@ -126,7 +125,7 @@ namespace PDFDiet.Converter
                 for (int i = 0; i < srcFiles.Length; i++)
                 {
                     string srcName = srcFiles[i];
-                    string dstName = Path.Combine(dstFolder, Path.GetFileNameWithoutExtension(srcName) + FilenameExtension);
+                    string dstName = Path.Combine(outputPath, Path.GetFileNameWithoutExtension(srcName) + FilenameExtension);
                     Save(srcName, dstName);
 
                     if (Progress != null)
@@ -186,10 +185,6 @@ namespace PDFDiet.Converter
                     encoder.Save(stream);
                 }
                 return true;
-            }
-            catch
-            {
-                throw;
             }
             finally
             {

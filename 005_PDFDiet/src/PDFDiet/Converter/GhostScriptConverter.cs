@@ -67,9 +67,9 @@ namespace PDFDiet.Converter
         {
             get
             {
-                var folder = Assembly.GetExecutingAssembly().Location;
-                var dllPath = Path.Combine(Path.GetDirectoryName(folder), "gsdll32.dll");
-                var binPath = Path.Combine(Path.GetDirectoryName(folder), "gslib");
+                var assemblyPath = Assembly.GetExecutingAssembly().Location;
+                var dllPath = Path.Combine(Path.GetDirectoryName(assemblyPath), "gsdll32.dll");
+                var binPath = Path.Combine(Path.GetDirectoryName(assemblyPath), "gslib");
                 var existDll = File.Exists(dllPath);
                 var existLib = Directory.Exists(binPath);
 
@@ -107,7 +107,7 @@ namespace PDFDiet.Converter
         public static GhostscriptSettings GetDefaultSetting()
         {
             GhostscriptSettings settings = new GhostscriptSettings();
-            settings.Device = (GhostscriptDevices)Enum.Parse(typeof(GhostscriptDevices), "jpeg");
+            settings.Device = GhostscriptDevices.jpeg;
             settings.Resolution = new Size(300, 300);
             settings.Size = new GhostscriptPageSize();
             settings.Size.Manual = new Size(10, 10);

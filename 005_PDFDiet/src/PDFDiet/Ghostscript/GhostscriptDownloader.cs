@@ -17,8 +17,7 @@ namespace PDFDiet.Ghostscript
             {
                 if (string.IsNullOrEmpty(_TemporaryFolder))
                 {
-                    string path = System.IO.Path.GetTempPath();
-                    _TemporaryFolder = path;
+                    _TemporaryFolder = System.IO.Path.GetTempPath();
                 }
                 return _TemporaryFolder;
             }

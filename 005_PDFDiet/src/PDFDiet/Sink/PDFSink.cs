@@ -28,10 +28,10 @@ namespace PDFDiet.Sink
                 {
                     Directory.CreateDirectory(this.TemporaryFolder);
                 }
-                ((PDFMaker)this.Maker).Param = this.Param;
-                ((PDFMaker)this.Maker).FolderPath = this.TemporaryFolder;
-                ((PDFMaker)this.Maker).OutputPath = this.Destination;
-                ((PDFMaker)this.Maker).Title = Path.GetFileNameWithoutExtension(this.Destination);
+                this.Maker.Param = this.Param;
+                this.Maker.FolderPath = this.TemporaryFolder;
+                this.Maker.OutputPath = this.Destination;
+                this.Maker.Title = Path.GetFileNameWithoutExtension(this.Destination);
                 return true;
             }
             catch
@@ -74,10 +74,8 @@ namespace PDFDiet.Sink
                 return;
             }
 
-            PDFMaker pm = this.Maker as PDFMaker;
-
-            pm.Start += this.Start;
-            pm.Progress += this.Progress;
+            Maker.Start += this.Start;
+            Maker.Progress += this.Progress;
             // ダイアログ表示でリトライ判定を行う
             while (true)
             {
@@ -100,8 +98,8 @@ namespace PDFDiet.Sink
                 }
                 break;
             }
-            pm.Start -= this.Start;
-            pm.Progress -= this.Progress;
+            Maker.Start -= this.Start;
+            Maker.Progress -= this.Progress;
 
             if (Directory.Exists(this.TemporaryFolder))
             {

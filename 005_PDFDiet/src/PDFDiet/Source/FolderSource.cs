@@ -62,9 +62,9 @@ namespace PDFDiet.Source
         /// <returns>成否</returns>
         public override bool GetSourceByUI()
         {
-            FolderBrowserDialog story = new FolderBrowserDialog();
-            if (story.ShowDialog() != DialogResult.OK) { return false; }
-            Source = story.SelectedPath;
+            FolderBrowserDialog dialog = new FolderBrowserDialog();
+            if (dialog.ShowDialog() != DialogResult.OK) { return false; }
+            Source = dialog.SelectedPath;
             return true;
         }
 
@@ -146,13 +146,13 @@ namespace PDFDiet.Source
                 //画像取得
                 System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(file);
                 // 複製して復帰
-                System.Drawing.Bitmap bitmap2 = new System.Drawing.Bitmap(bitmap);
+                System.Drawing.Bitmap result = new System.Drawing.Bitmap(bitmap);
                 if (bitmap.HorizontalResolution > 0 && bitmap.VerticalResolution > 0)
-                    bitmap2.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
+                    result.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
                 bitmap.Dispose();
-                if( (bitmap2.PixelFormat & (System.Drawing.Imaging.PixelFormat.Indexed)) == (System.Drawing.Imaging.PixelFormat.Indexed)){
-                        System.Drawing.Bitmap indexed = bitmap2;
-                        bitmap2= bitmap2.Clone(new System.Drawing.Rectangle(0, 0, bitmap2.Width, bitmap2.Height), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                if( (result.PixelFormat & (System.Drawing.Imaging.PixelFormat.Indexed)) == (System.Drawing.Imaging.PixelFormat.Indexed)){
+                        System.Drawing.Bitmap indexed = result;
+                        result= result.Clone(new System.Drawing.Rectangle(0, 0, result.Width, result.Height), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                         indexed.Dispose();
                     }
 
@@ -161,23 +161,23 @@ namespace PDFDiet.Source
                     //画像変換
                     List<FilterParam> p=new List<FilterParam>(){
                         new FilterParam(){
-                    Image=bitmap2,
+                    Image=result,
                     ChainParam=new FilterChainParam()
                     }};
                     //チェイン処理
                     Filter.GetImage(p);
-                    if (bitmap2 != p[0].Image)
+                    if (result != p[0].Image)
                     {
-                        bitmap2.Dispose();
-                        bitmap2 = p[0].Image;
+                        result.Dispose();
+                        result = p[0].Image;
                     }
                 }
                 return new BitmapContainer()
                 {
-                    Image = bitmap2,
+                    Image = result,
                     Filename = file,
-                    HorizonalResolution = bitmap2.HorizontalResolution,
-                    VerticalResolution = bitmap2.VerticalResolution
+                    HorizonalResolution = result.HorizontalResolution,
+                    VerticalResolution = result.VerticalResolution
                 };
 
             }

@@ -66,7 +66,7 @@ namespace PDFDiet.Source
 			{
 				if (IsOpen && reader != null)
 				{
-					return (int)reader.NumberOfPages;
+					return reader.NumberOfPages;
 				}
 				// Returns 0 while closed, so a loop bounded by MaxPages does nothing before Open.
 				return 0;
@@ -186,7 +186,7 @@ namespace PDFDiet.Source
 					this.IsJPEG2k = param.Type == PDFSourceImageType.JPXDecode;
 					if (this.Filter != null)
 					{
-						List<FilterParam> params2 = new List<FilterParam>()
+						List<FilterParam> filterParams = new List<FilterParam>()
 						{	new FilterParam()
 							{
 								// The page goes into the chain as a one-element list, and the
@@ -195,15 +195,15 @@ namespace PDFDiet.Source
 								ChainParam = new FilterChainParam(){}
 							}
 						};
-						this.Filter.GetImage(params2);
+						this.Filter.GetImage(filterParams);
 						// If the chain produced a new bitmap, the decoded original is disposed so
 						// only the returned image stays alive. If the chain worked in place,
 						// nothing is disposed.
-						if (res != params2[0].Image) // フィルターで変わって居れば
+						if (res != filterParams[0].Image) // フィルターで変わって居れば
 						{
 							res.Dispose();
 							res = null;
-							res = params2[0].Image;
+							res = filterParams[0].Image;
 						}
 					}
 

@@ -134,12 +134,12 @@ namespace PDFDiet.Source
         {
             var ret = new List<ZipEntry>();
                        
-            var extents = Imaging.GetSupportedExtentions();
+            var extensions = Imaging.GetSupportedExtentions();
             foreach (var entry in this.zip.Entries)
             {
                 if (!entry.IsDirectory)
                 {
-                    foreach (var ext in extents)
+                    foreach (var ext in extensions)
                     {
                         if (entry.FileName.ToLower().EndsWith(ext.ToLower()))
                         {
@@ -178,17 +178,17 @@ namespace PDFDiet.Source
                     GC.Collect();
                     if (this.Filter != null)
                     {
-                        var fprams = new List<FilterParam>
+                        var filterParams = new List<FilterParam>
                         {
                             new FilterParam { Image = result, ChainParam = new FilterChainParam() }
                         };
 
-                        this.Filter.GetImage(fprams);
-                        if (result != fprams[0].Image)
+                        this.Filter.GetImage(filterParams);
+                        if (result != filterParams[0].Image)
                         {
                             result.Dispose();
                             result = null;
-                            result = fprams[0].Image;
+                            result = filterParams[0].Image;
                         }
                     }
 
