@@ -114,7 +114,7 @@ namespace PDFDiet.Filter
                         Bitmap image = f.Image;
                     var chainparam = f.ChainParam;
 
-                    var info = chainparam.BookInfo.Pages.Count <= f.Index ? new PageInfo() : chainparam.BookInfo.Pages[(int)f.Index];
+                    var info = chainparam.BookInfo.Pages.Count <= f.Index ? new PageInfo() : chainparam.BookInfo.Pages[f.Index];
 
                     var root = info.RootRect;
                     var searchRect = root.Bounds;
@@ -348,9 +348,8 @@ namespace PDFDiet.Filter
 
 								if ( keypoints != null )
 								{
-									foreach ( var k in keypoints )
+									foreach ( var kp in keypoints )
 									{
-										var kp = k;
 										var s = kp.Size;
 										g.DrawEllipse( pen, kp.Pt.X, kp.Pt.Y, s, s );
 									}
@@ -358,7 +357,7 @@ namespace PDFDiet.Filter
 
                                 // Draw root
                                 g.DrawRectangle(pen, info.RootRect.Bounds);
-                                DrawRecuesive(info.RootRect, g);
+                                DrawRecursive(info.RootRect, g);
 							}
                         }
 
@@ -375,14 +374,14 @@ namespace PDFDiet.Filter
             }
         }
 
-        private void DrawRecuesive(RectImage root, Graphics g)
+        private void DrawRecursive(RectImage root, Graphics g)
         {
             foreach (var child in root.Child)
             {
                 var pen = new Pen(Color.Blue, 2);
                 g.DrawRectangle(pen, child.ActualBounds);
 
-                DrawRecuesive(child, g);
+                DrawRecursive(child, g);
             }
         }
 

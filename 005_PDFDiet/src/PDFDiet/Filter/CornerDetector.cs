@@ -305,14 +305,14 @@ namespace PDFDiet.Filter
         {
             int splitCount = 30;
 
-            List<Rectangle> horyzontalRect = new List<Rectangle>();
+            List<Rectangle> horizontalRect = new List<Rectangle>();
             int rowHigh = (int)Math.Floor((float)bottom / (splitCount - 1));
             int colWidth = (int)Math.Floor((float)width / (splitCount - 1));
 
             for (int i = 0; i < splitCount; i++)
             {
                 Rectangle tempRect = new Rectangle(0, i * rowHigh, width, rowHigh);
-                horyzontalRect.Add(tempRect);
+                horizontalRect.Add(tempRect);
             }
 
             List<Rectangle> verticalRect = new List<Rectangle>();
@@ -333,9 +333,9 @@ namespace PDFDiet.Filter
             }
 
             int totalY = 0;
-            for (int count = 0; count < horyzontalRect.Count; count++)
+            for (int count = 0; count < horizontalRect.Count; count++)
             {
-                Rectangle rect = horyzontalRect[count];
+                Rectangle rect = horizontalRect[count];
                 foreach (KeyPoint keypoint in keypoints)
                 {
                     KeyPoint keypointD = keypoint;

@@ -50,9 +50,7 @@ namespace PDFDiet.Filter
         {
             get
             {
-                var p = Path.Combine(LocalSettings.GetStartupPath, "convert.exe");
-
-                return p;
+                return Path.Combine(LocalSettings.GetStartupPath, "convert.exe");
             }
         }
 

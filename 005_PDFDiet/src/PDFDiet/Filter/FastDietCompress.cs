@@ -23,13 +23,13 @@ namespace PDFDiet.Filter
         {
             KeyPoint[] points = GetPoints(srcImage, param.threshold, param.nonmax);
 
-            PageInfo rootRect = Compress(srcImage, points, param);
+            PageInfo info = Compress(srcImage, points, param);
             if (enableKeyPoint)
             {
-                rootRect.KeyPoint = points;
+                info.KeyPoint = points;
             }
 
-            return rootRect;
+            return info;
         }
         public static KeyPoint[] GetPoints(Bitmap srcImage, int threshold, bool nonmax)
         {
@@ -157,16 +157,15 @@ namespace PDFDiet.Filter
 // 領域でくくる
 // 点の数が少ない領域は除く
                 int reso = 50;
-                int x = (int)Math.Ceiling((float)imageSize.Width / (float)reso);
-                int y = (int)Math.Ceiling((float)imageSize.Height / (float)reso);
+                int x = (int)Math.Ceiling((float)imageSize.Width / reso);
+                int y = (int)Math.Ceiling((float)imageSize.Height / reso);
                 var areaIndexer = new List<List<KeyPoint>>();
                 for (int i = 0; i < x * y; i++)
                 {
                     areaIndexer.Add(new List<KeyPoint>());
                 }
-                foreach (var p in keypoints)
+                foreach (var pt in keypoints)
                 {
-                    var pt = p;
                     var cx = (pt.Pt.X < reso) ? 0 : (int)Math.Floor(pt.Pt.X / reso);
                     var cy = (pt.Pt.Y < reso) ? 0 : (int)Math.Floor(pt.Pt.Y / reso);
 
@@ -207,7 +206,7 @@ namespace PDFDiet.Filter
                 sw.Stop();
             }
         }
-        private static KeyPoint[] RemoveLonlyPoint(bool isY, KeyPoint[] keypoints)
+        private static KeyPoint[] RemoveLonelyPoint(bool isY, KeyPoint[] keypoints)
         {
             var list = new List<KeyPoint>(keypoints);
             List<int> indexList = new List<int>();
@@ -298,9 +297,8 @@ namespace PDFDiet.Filter
             var indexHolder = new List<int>();
 
             var index = 0;
-            foreach (var p in keypoints)
+            foreach (var pt in keypoints)
             {
-                var pt = p;
                 var i = isX ? (int)pt.Pt.X : (int)pt.Pt.Y;
                 if (!dic.ContainsKey(i))
                 {
@@ -350,8 +348,7 @@ namespace PDFDiet.Filter
                 ret.SourceImageSize = srcImage.Size;
                 root.SourceImageSize = srcImage.Size;
 
-                var CompressRule = param.Direction;
-                switch (CompressRule)
+                switch (param.Direction)
                 {
                     case CompressDirection.OnlyCompressY:
                         root.ChildrenIsVertical = true;
@@ -407,14 +404,12 @@ namespace PDFDiet.Filter
             int boundMin = int.MaxValue;
             int boundMax = 0;
 
-            int predX = 0;
             int predXNum = 0;
             for (int y = starttop; y < endbottom; y += yStep)
             {
                 var rect = new Rectangle(searchleft, y, searchright - searchleft, yStep);
                 for (int i = predXNum; i < keypoints.Length; i++)
                 {
-                    predX++;
                     var p = keypoints[i];
                     if (rect.IntersectsWith(new Rectangle((int)p.Pt.X, (int)p.Pt.Y, (int)p.Size, (int)p.Size)))
                     {

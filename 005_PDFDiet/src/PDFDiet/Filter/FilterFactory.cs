@@ -17,9 +17,9 @@ namespace PDFDiet.Filter
         public static FilterList GetInstance(Parameter param)
         {
             // 1. Compress Filter
-            var compressBitmap = new CompressFilter();
+            var compressFilter = new CompressFilter();
             var compParam = new CompressFilterParam();
-            compressBitmap.Param = compParam;
+            compressFilter.Param = compParam;
             compParam.Enable = param.EnableCompressFilter;
             compParam.MarginBackgroundColor = param.MarginBackgroundColor;
             compParam.MarginBackgroundForce = param.MarginBackgroundForce;
@@ -87,7 +87,7 @@ namespace PDFDiet.Filter
             {
                 Filters =
                 {
-                    compressBitmap,
+                    compressFilter,
                     new IplImageFilter(iplFilter, erodeFilter),
                     splitFilter,
                     scaleFilter,

@@ -15,8 +15,7 @@ namespace PDFDiet.Filter
     {
         public override object Clone()
         {
-            object o = this.MemberwiseClone();
-            return (FitEllipse)o;
+            return this.MemberwiseClone();
         }
 
         public override void GetImage(List<FilterParam> srcImages)
@@ -44,9 +43,8 @@ namespace PDFDiet.Filter
                     p1.Width = 10f;
                     OpenCvSharp.CvBox2D[] ellipses = FitEllipseCompress.GetEllipses(src);
 
-                    foreach (OpenCvSharp.CvBox2D box in ellipses)
+                    foreach (CvBox2D ellipse in ellipses)
                     {
-                        CvBox2D ellipse = box;
 
                         g.ResetTransform();
                         g.TranslateTransform(ellipse.Center.X, ellipse.Center.Y);

@@ -69,7 +69,6 @@ namespace PDFDiet.Filter
                         {
                             CvSeq<CvPoint> approx = Cv.ApproxPoly(contour, CvContour.SizeOf, null, ApproxPolyMethod.DP, 10);
 
-                            var e = approx;
                             var nn = approx.Count();
                             int l = int.MaxValue;
                             int r = 0;
@@ -77,7 +76,7 @@ namespace PDFDiet.Filter
                             int b = 0;
                             for (int i = 0; i < nn; i++)
                             {
-                                var v = e[i];
+                                var v = approx[i];
                                 if (v.HasValue)
                                 {
                                     l = Math.Min(l, v.Value.X);
@@ -132,8 +131,6 @@ namespace PDFDiet.Filter
             {
                 var ellipses = new List<CvBox2D>();
 
-                var rects = new List<CvBox2D>();
-
                 int width = srcImage.Width;
                 int height = srcImage.Height;
 
@@ -182,9 +179,9 @@ namespace PDFDiet.Filter
                                 pl = approx.HNext;
                             }
 
-                            int ncountours = contour.Total;
+                            int ncontours = contour.Total;
                             
-                            if (ncountours >= 64)
+                            if (ncontours >= 64)
                             {
                                 CvBox2D ellipse = Cv.FitEllipse2(contour);
                                 ellipses.Add(ellipse);
@@ -192,12 +189,7 @@ namespace PDFDiet.Filter
                         }
                     }
                 }
-                foreach (var item in ellipses)
-                {
-                    rects.Add(item);
-
-                }
-                return rects.ToArray();
+                return ellipses.ToArray();
             }
             finally
             {
@@ -215,9 +207,8 @@ namespace PDFDiet.Filter
         {
             List<Rectangle> rects = new List<Rectangle>();
             // 矩形への変換.
-            foreach (var ellipse in ellipses)
+            foreach (var r in ellipses)
             {
-                CvBox2D r = ellipse;
                 float angle = r.Angle;
                 var p0 = FitEllipseCompress.GetRotateLeftTop(r.Center.X, r.Center.Y, r.Size.Width, r.Size.Height, angle);
                 var p2 = FitEllipseCompress.GetRotateRightBottom(r.Center.X, r.Center.Y, r.Size.Width, r.Size.Height, angle);
@@ -243,27 +234,27 @@ namespace PDFDiet.Filter
             return rect2.ToArray();
         }
 
-        private static Point GetRotateLeftTop(double E, double e, double dx, double dy, double angle)
+        private static Point GetRotateLeftTop(double centerX, double centerY, double dx, double dy, double angle)
         {
-            var X = E - (dx / 2);
-            var Y = e - (dy / 2);
+            var X = centerX - (dx / 2);
+            var Y = centerY - (dy / 2);
 
             double angleRadius = angle * Math.PI / 180; // 回転させる方向
 
-            var X2 = (X - E) * Math.Cos(angleRadius) - (Y - e) * Math.Sin(angleRadius) + E;
-            var Y2 = (X - E) * Math.Sin(angleRadius) + (Y - e) * Math.Cos(angleRadius) + e;
+            var X2 = (X - centerX) * Math.Cos(angleRadius) - (Y - centerY) * Math.Sin(angleRadius) + centerX;
+            var Y2 = (X - centerX) * Math.Sin(angleRadius) + (Y - centerY) * Math.Cos(angleRadius) + centerY;
             return new Point((int)X2, (int)Y2);
         }
 
-        private static Point GetRotateRightBottom(double E, double e, double dx, double dy, double angle)
+        private static Point GetRotateRightBottom(double centerX, double centerY, double dx, double dy, double angle)
         {
-            var X = E + (dx / 2);
-            var Y = e + (dy / 2);
+            var X = centerX + (dx / 2);
+            var Y = centerY + (dy / 2);
 
             double angleRadius = angle * Math.PI / 180; // 回転させる方向
 
-            var X2 = (X - E) * Math.Cos(angleRadius) - (Y - e) * Math.Sin(angleRadius) + E;
-            var Y2 = (X - E) * Math.Sin(angleRadius) + (Y - e) * Math.Cos(angleRadius) + e;
+            var X2 = (X - centerX) * Math.Cos(angleRadius) - (Y - centerY) * Math.Sin(angleRadius) + centerX;
+            var Y2 = (X - centerX) * Math.Sin(angleRadius) + (Y - centerY) * Math.Cos(angleRadius) + centerY;
             return new Point((int)X2, (int)Y2);
         }
 
@@ -358,7 +349,6 @@ namespace PDFDiet.Filter
             }
 
 
-            int CompressYCountMax = compressYCountMax;
             int left = int.MaxValue;
             int top = int.MaxValue;
             int right = 0;
@@ -369,7 +359,7 @@ namespace PDFDiet.Filter
                 Rectangle rect = rects[i];
                 if (i != 0)
                 {
-                    if (bottom + CompressYCountMax < rect.Top)
+                    if (bottom + compressYCountMax < rect.Top)
                     {
                         var rectImage = new RectImage();
                         rectImage.SourceImageSize = root.SourceImageSize;
@@ -415,8 +405,6 @@ namespace PDFDiet.Filter
                 return true;
             }
 
-            int CompressXCountMax = compressXCountMax;
-
             int left = int.MaxValue;
             int top = int.MaxValue;
             int right = 0;
@@ -429,7 +417,7 @@ namespace PDFDiet.Filter
                 {
                     if (i != 0)
                     {
-                        if (right + CompressXCountMax < rect.Left)
+                        if (right + compressXCountMax < rect.Left)
                         {
                             var rectImage = new RectImage();
                             rectImage.SourceImageSize = root.SourceImageSize;

@@ -108,9 +108,9 @@ namespace PDFDiet.Filter
         /// <returns></returns>
         public override object Clone()
         {
-            var obj = (GammaCorrectionFilter)this.MemberwiseClone();
-            obj.Param = (GammaCorrectionFilterParam)this.Param.Clone();
-            return obj;
+            var clone = (GammaCorrectionFilter)this.MemberwiseClone();
+            clone.Param = (GammaCorrectionFilterParam)this.Param.Clone();
+            return clone;
         }
 
         #endregion

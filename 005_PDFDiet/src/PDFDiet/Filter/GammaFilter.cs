@@ -72,9 +72,9 @@ namespace PDFDiet.Filter
         /// <returns></returns>
         public override object Clone()
         {
-            var obj = (GammaFilter)this.MemberwiseClone();
-            obj.Param = (GammaFilterParam)this.Param.Clone();
-            return obj;
+            var clone = (GammaFilter)this.MemberwiseClone();
+            clone.Param = (GammaFilterParam)this.Param.Clone();
+            return clone;
         }
 
         #endregion

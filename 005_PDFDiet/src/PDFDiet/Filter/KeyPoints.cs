@@ -45,7 +45,7 @@ namespace PDFDiet.Filter
         /// <param name="isY">Y軸ソートか？</param>
         /// <param name="keypoints">キーポイント配列</param>
         /// <returns>キーポイント配列</returns>
-        public static KeyPoint[] RemoveLonlyPoint(bool isY, KeyPoint[] keypoints)
+        public static KeyPoint[] RemoveLonelyPoint(bool isY, KeyPoint[] keypoints)
         {
             var list = new List<KeyPoint>(keypoints);
             List<int> indexList;
@@ -175,8 +175,8 @@ namespace PDFDiet.Filter
 
             for (int i = 0; i < updateIndex.Count; i++)
             {
-                int index3 = updateIndex[i];
-                indexList[index3] = i;
+                int originIndex = updateIndex[i];
+                indexList[originIndex] = i;
             }
 
             return list.ToArray();

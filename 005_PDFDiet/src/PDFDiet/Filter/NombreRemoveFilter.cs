@@ -67,9 +67,9 @@ namespace PDFDiet.Filter
         /// <returns></returns>
         public override object Clone()
         {
-            var obj = (NombreRemoveFilter)this.MemberwiseClone();
-            obj.Param = (NombreRemoveFilterParam)Param.Clone();
-            return obj;
+            var clone = (NombreRemoveFilter)this.MemberwiseClone();
+            clone.Param = (NombreRemoveFilterParam)Param.Clone();
+            return clone;
         }
 
         #endregion

@@ -192,7 +192,7 @@ namespace PDFDiet.Filter
         private static void GetList(List<PageInfo> srclist, out List<PageInfo> dstlist, bool istop, int offset)
         {
             PerStruct lastPerStruct = null;
-            bool alreayAdd = false;
+            bool alreadyAdd = false;
             dstlist = new List<PageInfo>();
             for (int i = 0; i < srclist.Count; i++)
             {
@@ -226,10 +226,10 @@ namespace PDFDiet.Filter
                 {
                     dstlist.Add(srclist[i]);
                     lastPerStruct.Update(ps);
-                    if (alreayAdd == false)
+                    if (alreadyAdd == false)
                     {
                         dstlist.Insert(dstlist.Count - 1, srclist[i - 1]);
-                        alreayAdd = true;
+                        alreadyAdd = true;
                     }
                     continue;
                 }
@@ -237,7 +237,7 @@ namespace PDFDiet.Filter
                 {
                     //当不符合条件时重新赋值
                     lastPerStruct = ps;
-                    alreayAdd = false;
+                    alreadyAdd = false;
                     continue;
                 }
             }

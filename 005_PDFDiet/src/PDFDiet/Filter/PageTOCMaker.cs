@@ -17,12 +17,12 @@ namespace PDFDiet.Filter
                 SetTOCPoint(i, bi.Pages[i]);
             }
 
-            var TOCVariance = bi.Pages.Average(i => i.PageTOCInfo.LineSpace);
-            var CVs = bi.Pages.Select(i => Math.Pow(TOCVariance - i.PageTOCInfo.LineSpace, 2));
+            var lineSpaceAve = bi.Pages.Average(i => i.PageTOCInfo.LineSpace);
+            var CVs = bi.Pages.Select(i => Math.Pow(lineSpaceAve - i.PageTOCInfo.LineSpace, 2));
 
-            double res1 = CVs.Sum() / bi.Pages.Count;
+            double variance = CVs.Sum() / bi.Pages.Count;
 
-            var TOCPages = bi.Pages.Where(p => p.PageIndex != 0 && p.PageTOCInfo.LineSpace > TOCVariance * 2);
+            var TOCPages = bi.Pages.Where(p => p.PageIndex != 0 && p.PageTOCInfo.LineSpace > lineSpaceAve * 2);
 
             return TOCPages.ToList();
         }
@@ -70,15 +70,15 @@ namespace PDFDiet.Filter
         static double GetLineWidthVariance(RectImage[] lines, bool isWidth)
         {
             var ave = lines.Average(i => isWidth ? i.widthPer : i.heightPer);
-            var lavarinace = lines.Sum(i => Math.Pow((isWidth ? i.widthPer : i.heightPer) - ave, 2));
-            var variance = lavarinace / lines.Length;
+            var sumOfSquares = lines.Sum(i => Math.Pow((isWidth ? i.widthPer : i.heightPer) - ave, 2));
+            var variance = sumOfSquares / lines.Length;
             return variance;
         }
         static double GetLineSpaceVariance(RectImage[] lines, bool isWidth)
         {
             var ave = lines.Average(i => isWidth ? i.widthPer : i.heightPer);
-            var lavarinace = lines.Sum(i => Math.Pow((isWidth ? i.widthPer : i.heightPer) - ave, 2));
-            var variance = lavarinace / lines.Length;
+            var sumOfSquares = lines.Sum(i => Math.Pow((isWidth ? i.widthPer : i.heightPer) - ave, 2));
+            var variance = sumOfSquares / lines.Length;
             return variance;
         }
         static double GetLineSpace(RectImage[] lines, PageLineDirection direction)

@@ -39,8 +39,7 @@ namespace PDFDiet.Filter
 
         public object Clone()
         {
-            var inst = MemberwiseClone();
-            return inst;
+            return MemberwiseClone();
         }
 
 		public static string[] ItemsName { get {
@@ -55,8 +54,7 @@ namespace PDFDiet.Filter
 			return 0;
 		}
 			set {
-				int i = value;
-				switch( i )
+				switch( value )
 				{
 				default:
 					this.RotateFlipType = RotateFlipType.Rotate90FlipNone;

@@ -112,10 +112,8 @@ namespace PDFDiet.Filter
                         // フィルター追加時に自動でリサイズの設定がされる。
                         // ユーザーが逆さにしたときは回転があっても処理
 
-                        RotateFlipType flipImage = param.RotateFlipType;
-
                         // 値が違って無い場合はしない
-                        if (flipImage == RotateFlipType.RotateNoneFlipNone &&
+                        if (param.RotateFlipType == RotateFlipType.RotateNoneFlipNone &&
                             srcImage.Width == param.Size.Width && srcImage.Height == param.Size.Height)
                         {
                             continue;
@@ -203,7 +201,6 @@ namespace PDFDiet.Filter
         /// <returns></returns>
         private void GetTargetSize(CombineDirection direction, Bitmap dstImage, ScaleImageParam param, out SizeF targetSize, out Padding padding)
         {
-            float dstAspectRadio = (float)param.Size.Width / (float)param.Size.Height;
             float far_targetWidth = direction == CombineDirection.Horizontal ? dstImage.Width / 2f : dstImage.Width;
             float far_targetHeight = direction == CombineDirection.Horizontal ? dstImage.Height : dstImage.Height / 2f;
 
@@ -236,10 +233,9 @@ namespace PDFDiet.Filter
             PageInfo pi1 = param.CombinePageOrder == CombinePageOrder.L2R ? prevpageinfo : pageinfo;
             PageInfo pi2 = param.CombinePageOrder == CombinePageOrder.L2R ? pageinfo : prevpageinfo;
 
-            RotateFlipType flipImage = param.RotateFlipType;
             CombineDirection direction = param.CombineDirection;
 
-            if (flipImage == RotateFlipType.Rotate90FlipNone || flipImage == RotateFlipType.Rotate270FlipNone)
+            if (param.RotateFlipType == RotateFlipType.Rotate90FlipNone || param.RotateFlipType == RotateFlipType.Rotate270FlipNone)
             {
                 // 90度回転している状態の場合は、合成の向きを逆にして作りましょう
                 direction = (direction == CombineDirection.Vertical) ? CombineDirection.Horizontal : CombineDirection.Vertical;

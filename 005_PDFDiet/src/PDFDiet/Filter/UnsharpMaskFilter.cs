@@ -75,25 +75,25 @@ namespace PDFDiet.Filter
             {
                 return;
             }
-            int cneter = (size * size / 2);
-            List<float> param = new List<float>();
-            param.Add(0);
+            int center = (size * size / 2);
+            List<float> kernel = new List<float>();
+            kernel.Add(0);
             for (int i = 1; i < size * size; i++)
             {
                 if (i % 2 == 0)
                 {
-                    param.Add(0);
+                    kernel.Add(0);
                 }
                 else
                 {
-                    param.Add(-1 * k / cneter);
+                    kernel.Add(-1 * k / center);
                 }
             }
             
              
-            param[cneter] = 1.0f + cneter * k / Math.Max(cneter, 1);
+            kernel[center] = 1.0f + center * k / Math.Max(center, 1);
 
-            CvMat mat = new CvMat(size, size, MatrixType.F32C1, param.ToArray());
+            CvMat mat = new CvMat(size, size, MatrixType.F32C1, kernel.ToArray());
 
             Cv.Filter2D(srcImage, dstImage, mat);
         }
