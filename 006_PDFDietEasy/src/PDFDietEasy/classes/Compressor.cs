@@ -287,9 +287,6 @@ namespace PDFDietEasy.classes
 				{
 					pageSource = this.Source;
 				}
-				int outputPages = this.Source.MaxPages * (this.Parameter.EnableSplitImageFilter ? 2 : 1);
-				outputPages /= (this.Parameter.EnableCombinePage ? 2 : 1);
-				outputPages *= (this.Parameter.EnablePostSplitImageFilter ? 2 : 1);
 				// The page source gets a filter list holding only the pre-rotation step, separate
 				// from the main Filter used in Compress.
 				pageSource.Filter = new FilterList
