@@ -69,6 +69,35 @@ namespace PDFDiet.Tests
         }
 
         [Fact]
+        public void ITextSharpReadsGrayAndRgbFlatePages()
+        {
+            using (var book = new TestBook())
+            {
+                // A 3 x 2 DeviceGray page and a 3 x 2 DeviceRGB page, 8 bits a component, which iTextSharp writes with FlateDecode.
+                string pdf = book.Path("flate.pdf");
+                var doc = new iTextSharp.text.Document();
+                PdfWriter.GetInstance(doc, new FileStream(pdf, FileMode.Create));
+                doc.Open();
+                doc.Add(iTextSharp.text.Image.GetInstance(3, 2, 1, 8, new byte[] { 0, 128, 255, 255, 255, 255 }));
+                doc.NewPage();
+                doc.Add(iTextSharp.text.Image.GetInstance(3, 2, 3, 8, new byte[] { 255, 0, 0, 0, 255, 0, 0, 0, 255, 0, 0, 0, 0, 0, 0, 0, 0, 0 }));
+                doc.Close();
+                var reader = new PdfReader(pdf);
+                using (var gray = iTextSharpConverter.GetImage(0, reader).Image)
+                using (var rgb = iTextSharpConverter.GetImage(1, reader).Image)
+                {
+                    Assert.Equal(new Size(3, 2), gray.Size);
+                    Assert.Equal(new Size(3, 2), rgb.Size);
+                    Assert.Equal(new[] { Color.FromArgb(0, 0, 0), Color.FromArgb(128, 128, 128), Color.FromArgb(255, 255, 255), Color.FromArgb(255, 255, 255) },
+                        new[] { gray.GetPixel(0, 0), gray.GetPixel(1, 0), gray.GetPixel(2, 0), gray.GetPixel(0, 1) });
+                    Assert.Equal(new[] { Color.FromArgb(255, 0, 0), Color.FromArgb(0, 255, 0), Color.FromArgb(0, 0, 255), Color.FromArgb(0, 0, 0) },
+                        new[] { rgb.GetPixel(0, 0), rgb.GetPixel(1, 0), rgb.GetPixel(2, 0), rgb.GetPixel(0, 1) });
+                }
+                reader.Close();
+            }
+        }
+
+        [Fact]
         public void PDFTOCReaderReadsBookmarksWithDestinationOrGoToAction()
         {
             using (var book = new TestBook())

@@ -500,7 +500,7 @@ namespace PDFDiet.Converter
             {
                 case "/FlateDecode":
 
-                    return SaveFlateDecode(filename, bytes, imageParam.Width, imageParam.Height, imageParam.Bpp, is180Rotate);
+                    return SaveFlateDecode(filename, bytes, imageParam.Width, imageParam.Height, imageParam.Bpp, imageParam.ColorSpace, is180Rotate);
 
                 case "/RunLengthDecode":
 
@@ -559,7 +559,7 @@ namespace PDFDiet.Converter
                     imageParam.Type = PDFSourceImageType.FlateDecode;
 
                     saveFormat = ImageFormat.Tiff;
-                    imageParam.Image = GetFlateDecode(bytes, imageParam.Width, imageParam.Height, imageParam.Bpp);
+                    imageParam.Image = GetFlateDecode(bytes, imageParam.Width, imageParam.Height, imageParam.Bpp, imageParam.ColorSpace);
 
                     return imageParam;
 
@@ -673,7 +673,7 @@ namespace PDFDiet.Converter
 
         #region FlateDecode
 
-        private static Bitmap GetFlateDecode(byte[] bytes, int width, int height, int bpp)
+        private static Bitmap GetFlateDecode(byte[] bytes, int width, int height, int bpp, string colorSpace)
         {
             using (var ms = new MemoryStream())
             {
@@ -684,6 +684,12 @@ namespace PDFDiet.Converter
                     tif.SetField(TiffTag.IMAGELENGTH, height);
                     tif.SetField(TiffTag.COMPRESSION, Compression.DEFLATE);
                     tif.SetField(TiffTag.BITSPERSAMPLE, bpp);
+                    if (colorSpace == "/DeviceGray" || colorSpace == "/DeviceRGB")
+                    {
+                        tif.SetField(TiffTag.SAMPLESPERPIXEL, colorSpace == "/DeviceRGB" ? 3 : 1);
+                        tif.SetField(TiffTag.PHOTOMETRIC, colorSpace == "/DeviceRGB" ? Photometric.RGB : Photometric.MINISBLACK);
+                        tif.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+                    }
 
                     tif.WriteRawStrip(0, bytes, bytes.Length);
                     tif.Flush();
@@ -700,7 +706,7 @@ namespace PDFDiet.Converter
             }
         }
 
-        private static bool SaveFlateDecode(string filename, byte[] bytes, int width, int height, int bpp, bool is180Rotate)
+        private static bool SaveFlateDecode(string filename, byte[] bytes, int width, int height, int bpp, string colorSpace, bool is180Rotate)
         {
             var fileNameTif = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileNameWithoutExtension(filename) + ".tif");
             var tif = Tiff.Open(fileNameTif, "w");
@@ -708,7 +714,12 @@ namespace PDFDiet.Converter
             tif.SetField(TiffTag.IMAGELENGTH, height);
             tif.SetField(TiffTag.COMPRESSION, Compression.DEFLATE);
             tif.SetField(TiffTag.BITSPERSAMPLE, bpp);
-            tif.SetField(TiffTag.SAMPLESPERPIXEL, 1);
+            tif.SetField(TiffTag.SAMPLESPERPIXEL, colorSpace == "/DeviceRGB" ? 3 : 1);
+            if (colorSpace == "/DeviceGray" || colorSpace == "/DeviceRGB")
+            {
+                tif.SetField(TiffTag.PHOTOMETRIC, colorSpace == "/DeviceRGB" ? Photometric.RGB : Photometric.MINISBLACK);
+                tif.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+            }
             if (is180Rotate == true)
             {
                 tif.SetField(TiffTag.ORIENTATION, BitMiracle.LibTiff.Classic.Orientation.BOTRIGHT);
