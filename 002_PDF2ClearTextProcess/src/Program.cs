@@ -460,8 +460,9 @@ namespace PDF2ClearTextProcess
                 image.Alignment = Image.UNDERLYING;
                 // Scales pixels to points by 72 over the horizontal DPI: at 300 DPI this is 24
                 // percent, so 2550 px becomes 612 pt, and the same percentage applies to height.
-                // A JPEG saved by Mono's libgdiplus carries no DPI; the source page's is used then.
-                image.ScalePercent(72f / (image.DpiX > 0 ? image.DpiX : sourceDpi) * 100f);
+                // A JPEG saved by Mono's libgdiplus carries no DPI; the source page's is used then,
+                // and where that has none either, the 300 DPI that PDF output uses.
+                image.ScalePercent(72f / (image.DpiX > 0 ? image.DpiX : sourceDpi > 0 ? sourceDpi : PDFMaker.DefaultResolution) * 100f);
                 image.SetAbsolutePosition(0, 0);
                 // The page is sized to the unscaled PlainWidth and PlainHeight of the image.
                 doc.SetPageSize(new Rectangle(image.PlainWidth, image.PlainHeight));

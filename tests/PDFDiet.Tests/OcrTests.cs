@@ -37,6 +37,31 @@ namespace PDFDiet.Tests
             }
         }
 
+        [Fact]
+        public void PageJpegWithoutResolutionGivesA300DpiPage()
+        {
+            using (var book = new TestBook())
+            {
+                // A 600 x 800 px page JPEG saved by Mono's System.Drawing, which writes no resolution.
+                string jpeg = book.Path("page.jpg");
+                using (var page = TestBook.Page(1, 600, 800)) page.Save(jpeg, System.Drawing.Imaging.ImageFormat.Jpeg);
+                string pdf = book.Path("book.pdf");
+                var doc = new iTextSharp.text.Document();
+                PdfWriter.GetInstance(doc, new FileStream(pdf, FileMode.Create));
+                doc.Open();
+                var image = iTextSharp.text.Image.GetInstance(jpeg);
+                image.ScaleToFit(300, 400);
+                doc.Add(image);
+                doc.Close();
+                Assert.Contains(ConvertStatus.DONE.ToString(), TestBook.Run("PDF2ClearTextProcess.exe", "\"" + pdf + "\""));
+
+                var reader = new PdfReader(book.Path("book-ocr.pdf"));
+                Assert.Equal(600 * 72f / 300, reader.GetPageSize(1).Width, 2);
+                Assert.Equal(800 * 72f / 300, reader.GetPageSize(1).Height, 2);
+                reader.Close();
+            }
+        }
+
         /// <summary>The text of a PDF as poppler's pdftotext reads it (iTextSharp.LGPLv2.Core has no text extractor).</summary>
         static string PdfToText(string pdf)
         {

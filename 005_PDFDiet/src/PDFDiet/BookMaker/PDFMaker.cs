@@ -22,7 +22,7 @@ namespace PDFDiet.BookMaker
 		/// <summary>
 		/// 解像度を持つ画像が1枚もないときに使う解像度(dpi)
 		/// </summary>
-		private const float DefaultResolution = 300f;
+		public const float DefaultResolution = 300f;
 
 		/// <summary>
 		/// コンバージョン処理を開始する
