@@ -684,12 +684,7 @@ namespace PDFDiet.Converter
                     tif.SetField(TiffTag.IMAGELENGTH, height);
                     tif.SetField(TiffTag.COMPRESSION, Compression.DEFLATE);
                     tif.SetField(TiffTag.BITSPERSAMPLE, bpp);
-                    if (colorSpace == "/DeviceGray" || colorSpace == "/DeviceRGB")
-                    {
-                        tif.SetField(TiffTag.SAMPLESPERPIXEL, colorSpace == "/DeviceRGB" ? 3 : 1);
-                        tif.SetField(TiffTag.PHOTOMETRIC, colorSpace == "/DeviceRGB" ? Photometric.RGB : Photometric.MINISBLACK);
-                        tif.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
-                    }
+                    SetColorSpaceTags(tif, colorSpace);
 
                     tif.WriteRawStrip(0, bytes, bytes.Length);
                     tif.Flush();
@@ -714,12 +709,8 @@ namespace PDFDiet.Converter
             tif.SetField(TiffTag.IMAGELENGTH, height);
             tif.SetField(TiffTag.COMPRESSION, Compression.DEFLATE);
             tif.SetField(TiffTag.BITSPERSAMPLE, bpp);
-            tif.SetField(TiffTag.SAMPLESPERPIXEL, colorSpace == "/DeviceRGB" ? 3 : 1);
-            if (colorSpace == "/DeviceGray" || colorSpace == "/DeviceRGB")
-            {
-                tif.SetField(TiffTag.PHOTOMETRIC, colorSpace == "/DeviceRGB" ? Photometric.RGB : Photometric.MINISBLACK);
-                tif.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
-            }
+            tif.SetField(TiffTag.SAMPLESPERPIXEL, 1);
+            SetColorSpaceTags(tif, colorSpace);
             if (is180Rotate == true)
             {
                 tif.SetField(TiffTag.ORIENTATION, BitMiracle.LibTiff.Classic.Orientation.BOTRIGHT);
@@ -729,6 +720,18 @@ namespace PDFDiet.Converter
             tif.Close();
 
             return true;
+        }
+
+        /// <summary>
+        /// PDFの色空間に要るTIFFのタグを設定します。DeviceGrayは0が黒、DeviceRGBは1画素3サンプルです。他の色空間には設定しません。
+        /// </summary>
+        private static void SetColorSpaceTags(Tiff tif, string colorSpace)
+        {
+            if (colorSpace != "/DeviceGray" && colorSpace != "/DeviceRGB") return;
+            bool rgb = colorSpace == "/DeviceRGB";
+            tif.SetField(TiffTag.SAMPLESPERPIXEL, rgb ? 3 : 1);
+            tif.SetField(TiffTag.PHOTOMETRIC, rgb ? Photometric.RGB : Photometric.MINISBLACK);
+            tif.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
         }
 
         #endregion FlateDecode
